@@ -1,0 +1,12 @@
+public interface IDialog
+{
+    void LoadDialogPhrases();
+
+    DialogTypes.DialogPhrase GetDialogPhrase(string phraseLink);
+
+    bool CapableDialog();
+
+    string CharacterName();
+
+    string TradingSchemaName();
+}

@@ -1,0 +1,4 @@
+public interface ILaunchFromDialog
+{
+    string NextAction();
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IMovementController
+{
+Vector2 GetNormalizedPosition();
+
+bool IsUsingNow();
+}

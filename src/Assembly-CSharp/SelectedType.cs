@@ -1,0 +1,6 @@
+public enum SelectedType
+{
+    Bag,
+    Slot,
+    Belt
+}

@@ -1,0 +1,35 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+
+public class AfterFightInCave : MyBehaviour {
+	private readonly Vector3 targetForest = new Vector3 (127.92f, 0f, 320.4f);
+	private readonly Vector3 targetSawmill = new Vector3 (63.84f, 0f, 165.69f);
+	private readonly Vector3 targetCave = new Vector3 (-15.6f, 2.13f, 3.58f);
+
+	void Start () {
+		switch (Application.loadedLevelName) {
+		case "l1_vilage":
+			this.StartCoroutine (this.SetTargetAndDialogComendant());
+			break;
+		case "l2_forest":
+			MinimapManager.Instance.SetNewTarget (this.targetForest);
+			break;
+		case "l4_sawmill":
+			MinimapManager.Instance.SetNewTarget (this.targetSawmill);				
+			break;
+		case "l5_cave":
+			MinimapManager.Instance.SetNewTarget (this.targetCave);				
+			break;
+		}
+	}
+
+	private IEnumerator SetTargetAndDialogComendant () {
+		yield return new WaitForEndOfFrame ();
+		GameObject comendantObject = GameObject.Find ("npc_people_comendant");
+		MinimapManager.Instance.SetNewTarget (comendantObject.transform.position);
+		comendantObject.GetComponent<PeopleController> ().NowDialogPhase = 14;
+	}
+}
