@@ -491,7 +491,7 @@ public class InventoryScreen : MyBehaviour
 
     private void CheckPickAndUseTutorial()
     {
-        if (StoryManager.Instance.CurrentPhase == StoryManager.StoryPhaseType.PickMn)
+        if (StoryManager.Instance.CurrentPhase == StoryManager.StoryPhase.StartGame)
         {
             if (coroutineTutorialPickAndUse == null)
                 coroutineTutorialPickAndUse = StartCoroutine(CoroutineTutorialPickAndUse());

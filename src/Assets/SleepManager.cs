@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using UnityEngine.SocialPlatforms;
 
 public class SleepManager : MyBehaviour {
     public static SleepManager Instance { get; private set; }

@@ -81,7 +81,7 @@ public class SpawnDogsForAgro : MyBehaviour, ILaunchFromDialog
     {
         foreach (Vector3 pos in enemiesPositions)
         {
-            NPCSpawner.Instance.SpawnSingleCharacter(dogName, pos);
+            NPCSpawner.Instance.SpawnSingleCharacter(dogName, pos, Vector3.zero);
         }
     }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using TouchScript.Gestures;
 
 public class PickMedAndPipe : MyBehaviour
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.UI;
 
 public class LoadGamePopup : MyBehaviour {

@@ -155,7 +155,7 @@ public class MainMenuManager : MyBehaviour {
     }
 
     public void ButtonVkontakte_Click() {
-        AnalyticsHelper.Instance.SendEvent(AnalyticsHelper.EventType.Ads, "Go to VK");
+        AnalyticsHelper.Instance.SendEvent(AnalyticsHelper.EventType.Ads, "Go to VK", 0);
 
         Application.OpenURL("http://vk.com/zenrirex");
         PlayerPrefs.SetString("buttonVkontaktePressed", string.Empty);

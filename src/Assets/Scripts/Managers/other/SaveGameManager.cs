@@ -110,7 +110,7 @@ public class SaveGameManager : MyBehaviour
         // Package version
         XmlNode nodeVersion = currentSaveXML.CreateNode(XmlNodeType.Element, "version", string.Empty);
         XmlAttribute vers = currentSaveXML.CreateAttribute("value");
-        vers.Value = GameSettings.CurrentVersion;
+        vers.Value = GameManager.CurrentVersion;
         nodeVersion.Attributes.Append(vers);
         nodeRoot.AppendChild(nodeVersion);
     }

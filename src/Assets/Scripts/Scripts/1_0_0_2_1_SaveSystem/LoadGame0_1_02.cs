@@ -9,8 +9,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Advertisements;
 using NuclearSunset.Behaviour.Inventory;
 using NuclearSunset.Behaviour.Inventory.Types;
-using TypeConverter = NuclearSunset.TypeConverter;
-using XML = NuclearSunset.XML;
 
 public class LoadGame0_1_02 : MyBehaviour {
 

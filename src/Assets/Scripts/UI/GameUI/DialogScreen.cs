@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DialogTypes;
+using static DialogTypes;
 
 
 /// <summary>

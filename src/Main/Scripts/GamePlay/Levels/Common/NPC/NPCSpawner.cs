@@ -1,5 +1,4 @@
 using NuclearSunset.Behaviour.Inventory.Types;
-using NuclearSunset.Behaviour.Inventory.Types.Consumable;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +37,7 @@ public class NPCSpawner : MyBehaviour
     /// <param name="deadNPCInArea">Событие смерти NPC из spawnArea</param>
     /// <returns></returns>
     public GameObject SpawnSingleCharacter(string characterName, Vector3 position, Vector3 rotation,
-        List<GameObject> corpseItems = null, DateTime timeOfDead = new DateTime(), PeopleController.PeopleState peopleState = PeopleController.PeopleState.NotGuarding,
+        List<GameObject> corpseItems = null, DateTime timeOfDead = new DateTime(), PeopleController.PeopleState peopleState = PeopleController.PeopleState.Idle,
         Vector3 guardPosition = new Vector3(), Quaternion guardRotation = new Quaternion(), int dialogPhase = 0, EventHandler deadNPCInArea = null, 
         int spawnZoneIndex = -1, bool? aggression = null, int money = 0, int health = -1)
     {
@@ -159,7 +158,7 @@ public class NPCSpawner : MyBehaviour
     /// Вообще, можно было реализовать данный метод через настройки сцены, но такой вариант быстрее и удобнее.
     /// </summary>
     public void SpawnContinueNPC(string locationName, string characterName, Vector3 position, Vector3 rotation, int health,
-        List<GameObject> corpseItems = null, DateTime timeOfDead = new DateTime(), PeopleController.PeopleState peopleState = PeopleController.PeopleState.NotGuarding,
+        List<GameObject> corpseItems = null, DateTime timeOfDead = new DateTime(), PeopleController.PeopleState peopleState = PeopleController.PeopleState.Idle,
         Vector3 guardPosition = new Vector3(), Quaternion guardRotation = new Quaternion(), int dialogPhase = 0, EventHandler deadNPCInArea = null, 
         int spawnZoneIndex = -1, bool? aggression = null, int money = 0)
     {

@@ -4,7 +4,6 @@ using System.Xml;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using static DialogTypes;
 
 /// <summary>
