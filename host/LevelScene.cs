@@ -62,6 +62,10 @@ static class LevelScene
 		Set(time, "dayFog", new Color(0.75f, 0.78f, 0.8f, 1f));
 		Set(time, "eveningFog", new Color(0.55f, 0.4f, 0.35f, 1f));
 		Set(time, "nightFog", new Color(0.1f, 0.1f, 0.15f, 1f));
+		// The level's baked lightmap (plain white here), which the blender tints by the hour.
+		var lightmap = new Texture2D(2, 2);
+		lightmap.SetPixels(new[] { Color.white, Color.white, Color.white, Color.white });
+		LightmapSettings.lightmaps = new[] { new LightmapData { lightmapFar = lightmap } };
 		Obj("LightmapBlender", null, typeof(LightmapBlender));
 
 		var sound = Obj("SoundManager", null, typeof(SoundManager));
@@ -71,6 +75,9 @@ static class LevelScene
 		Set(sound.C<SoundManager>(), "sourceBackgroundEffects", Obj("BackEffects", sound, typeof(AudioSource)).C<AudioSource>());
 		foreach (var field in new[] { "villageTheme", "forestTheme", "swampTheme", "caveTheme", "sawmillTheme" })
 			Set(sound.C<SoundManager>(), field, new AudioClip { name = field, length = 120f });
+		// The level's theme sits in its source, which plays on awake.
+		theme.clip = (AudioClip)Get(sound.C<SoundManager>(), scene == "l1_vilage" ? "villageTheme" : scene == "l2_forest" ? "forestTheme"
+			: scene == "l3_swamp" ? "swampTheme" : scene == "l4_sawmill" ? "sawmillTheme" : "caveTheme");
 		Set(sound.C<SoundManager>(), "backSFX", new[] { new AudioClip { name = "backSFX", length = 4f } });
 
 		Obj("ScreenshotManager", null, typeof(ScreenshotManager));
@@ -117,7 +124,7 @@ static class LevelScene
 		var weapons = Obj("WeaponCamera", cam, typeof(Camera));
 		var weapon = cam.C<WeaponController>();
 		Set(weapon, "WeaponCamera", weapons.transform);
-		Set(weapon, "clipsSwing", new[] { new AudioClip { name = "swing" } });
+		Set(weapon, "clipsSwing", new[] { new AudioClip { name = "swing", length = 0.5f } });
 		Set(weapon, "audioClipsHit", new[] { new AudioClip { name = "hit" } });
 		var hit = Obj("HitObjectEffect", l.Templates, typeof(HitObjectEffect));
 		Set(hit.C<HitObjectEffect>(), "effects", new[] { Obj("Bullet", hit), Obj("Weapon", hit) });
@@ -134,11 +141,14 @@ static class LevelScene
 			if (w is Ranged)
 			{
 				var ranged = model.AddComponent<RangedWeaponController>();
-				Set(ranged, "startPivot", Obj("Pivot", model).transform);
+				var pivot = Obj("Pivot", model).transform;
+				pivot.localPosition = new Vector3(0f, 0f, 0.6f);   // the muzzle, in front of the body
+				Set(ranged, "startPivot", pivot);
 				Set(ranged, "bulletPrefab", bullet.transform);
 				Set(ranged, "normalizedTimeToStartBullet", 0.3f);
 				Set(ranged, "animatorIdle", model.C<Animator>());
-				Set(ranged, "animatorsAttack", new[] { model.C<Animator>() });
+				// the shot plays on the weapon's moving part while the idle animator is off
+				Set(ranged, "animatorsAttack", new[] { Obj("String", model).Anim("Idle", "Attack:0.6>Idle") });
 			}
 		}
 
@@ -151,7 +161,7 @@ static class LevelScene
 		var bySurface = typeof(SoundStepsManager).GetNestedType("SoundBySurface", BindingFlags.NonPublic);
 		var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(bySurface));
 		foreach (SoundStepsManager.TypeTerrainZone zone in Enum.GetValues(typeof(SoundStepsManager.TypeTerrainZone)))
-			list.Add(New(bySurface, "surfaceType", zone, "audioClipsForSteps", new[] { new AudioClip { name = "step" + zone } }));
+			list.Add(New(bySurface, "surfaceType", zone, "audioClipsForSteps", new[] { new AudioClip { name = "step" + zone, length = 0.5f } }));
 		Set(steps.C<SoundStepsManager>(), "soundsForDifferentSurfaces", list);
 	}
 
@@ -332,6 +342,7 @@ static class LevelScene
 		var d2 = Btn("DescButton2", desc);
 		var d3 = Btn("DescButton3", desc);
 		Set(inv, "inventoryPanel", panel);
+		Set(inv, "clipOpenInv", new AudioClip { name = "clipOpenInv", length = 0.5f });
 		Set(inv, "inventoryMessage", Txt("InventoryMessage", inv.gameObject).gameObject.Off());
 		Set(inv, "bagContent", bag.transform);
 		Set(inv, "slotsContent", slots.transform);

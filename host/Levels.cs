@@ -48,7 +48,10 @@ static class Levels
 			new Vector3(18f, 51f, 145f), new Vector3(172f, 51f, 318f), new Vector3(100f, 51f, 300f), new Vector3(158f, 51f, 222f));
 		Exit(l, "ExitToForest", 12.82f, 51.25f, 462.3f, "l2_forest", 1);
 		Exit(l, "ExitToSwamp", 10.44f, 52.14f, 131.15f, "l3_swamp", 0);
-		Exit(l, "ExitToCave", 180f, 50f, 330f, "l5_cave", 1);
+		// A way into the cave the story never opens: entering it says so.
+		Exit(l, "ExitToCave", 180f, 50f, 330f, "l5_cave", 1, false);
+		// The cave's entrance the quest sends the player to (KillEnemiesInCave's village target).
+		Exit(l, "CaveEntrance", 71.46f, 51.49f, 219.25f, "l5_cave", 1);
 		Obj("PlantingArea", l.World, typeof(PlantingArea)).At(70f, 50f, 360f).Box(20f, 6f, 20f, true);
 		Obj("SleepZone", l.World, typeof(SleepZone)).At(120f, 50f, 250f).Box(6f, 4f, 6f, true);
 		Obj("WoodenFloor", l.World).Tag("Wood").At(120f, 49.95f, 250f).Box(8f, 0.3f, 8f, false);
@@ -63,6 +66,7 @@ static class Levels
 					Set(ph.C<Planting>(), "enemyPeopleHeath", 50);
 					Set(ph.C<Planting>(), "gateSecurityName", "npc_people_gate_security");
 					break;
+				case "AfterPlanting": ph.At(60f, 50f, 400f); break;
 				case "SpawnTrader":
 					Set(ph.C<SpawnTrader>(), "traderName", "npc_people_trader");
 					Set(ph.C<SpawnTrader>(), "traderPos", new Vector3(108f, 50.5f, 240f));
@@ -87,7 +91,7 @@ static class Levels
 		Points(l, new Vector3(128f, 1f, 302f), new Vector3(121f, 1f, 308f), new Vector3(140f, 1f, 44f));
 		Exit(l, "ExitToVilage", 127.92f, 0f, 320.4f, "l1_vilage", 0);
 		Exit(l, "ExitToSawmill", 143.52f, 2.46f, 30.36f, "l4_sawmill", 0);
-		Zone(l, "SpawnZoneWolves", 1, 220f, 0f, 160f, 60f, 2, new[] { "npc_monster_wolf" },
+		Zone(l, "SpawnZoneWolves", 1, 220f, 0f, 160f, 100f, 2, new[] { "npc_monster_wolf" },
 			StoryManager.StoryPhase.StartGame, StoryManager.StoryPhase.EnemySpawn, StoryManager.StoryPhase.BetweenForestAndCamp,
 			StoryManager.StoryPhase.SpawnGroupInForest, StoryManager.StoryPhase.KillMonstersInForest);
 		var barrier = Obj("StartGameBarrier", l.World);
@@ -138,12 +142,13 @@ static class Levels
 
 	static void Sawmill()
 	{
-		var l = LevelScene.Build("l4_sawmill", 102f, new Vector3(120f, 102f, 100f));
+		// The sawmill's floor lies under its quest caches (y 99.6..105).
+		var l = LevelScene.Build("l4_sawmill", 99.5f, new Vector3(120f, 99.5f, 100f));
 		Map(l, 0f, 0f, 250f, 250f);
 		Points(l, new Vector3(72f, 103f, 155f), new Vector3(156f, 103f, 46f));
 		Exit(l, "ExitToForest", 63.84f, 102.05f, 165.69f, "l2_forest", 2);
 		Exit(l, "ExitToSwamp", 164.69f, 102f, 34.14f, "l3_swamp", 1);
-		Zone(l, "SpawnZoneDogs", 2, 100f, 102f, 60f, 40f, 2, new[] { "npc_monster_dog_agro" },
+		Zone(l, "SpawnZoneDogs", 2, 100f, 102f, 60f, 100f, 2, new[] { "npc_monster_dog_agro" },
 			StoryManager.StoryPhase.WaitSpawnEnemiesOnSawmill, StoryManager.StoryPhase.KillEnemiesOnSawmill);
 		Story(l, null);
 		LevelScene.Finish(l);
@@ -157,7 +162,11 @@ static class Levels
 			new Vector3(-4f, 1f, 20f), new Vector3(2.5f, 1f, -13.5f));
 		Exit(l, "ExitToVilage", -15.6f, 2.13f, 3.58f, "l1_vilage", 5);
 		Exit(l, "ExitToVilageEast", 19.14f, 2.17f, -8.16f, "l1_vilage", 5);
-		Story(l, null);
+		Story(l, ph =>
+		{
+			if (ph.name == "CommandantAfterPlanting")
+				Set(ph.C<CommandantAfterPlanting>(), "commandantName", "npc_people_comendant");
+		});
 		LevelScene.Finish(l);
 	}
 
@@ -178,16 +187,18 @@ static class Levels
 		go.C<JumpPoints>().Points = list;
 	}
 
-	static void Exit(Level l, string name, float x, float y, float z, string level, int point)
+	static void Exit(Level l, string name, float x, float y, float z, string level, int point, bool open = true)
 	{
 		var exit = Obj(name, l.World, typeof(JumpToLevel)).At(x, y, z);
 		exit.Box(4f, 8f, 4f, true);
 		Set(exit.C<JumpToLevel>(), "levelName", level);
 		Set(exit.C<JumpToLevel>(), "jumpPoint", point);
+		Set(exit.C<JumpToLevel>(), "aviable", open);
 		l.Named[name] = exit;
 	}
 
-	// A spawn zone (flat disc of the given diameter) for the NPC prefabs named, cleared in the excluded phases.
+	// A spawn zone (flat disc of the given diameter, over 60 m: it spawns 30 m from the player) for the NPC prefabs named,
+	// cleared in the excluded phases.
 	static void Zone(Level l, string name, int index, float x, float y, float z, float size, int max, string[] npcs, params StoryManager.StoryPhase[] excluded)
 	{
 		var prefabs = new List<NPCController>();
@@ -212,6 +223,8 @@ static class Levels
 		var bullet = Obj("SniperBullet", l.Templates, typeof(Rigidbody), typeof(SphereCollider), typeof(SniperBullet));
 		Set(bullet.C<SniperBullet>(), "speed", 2f);
 		Set(bullet.C<SniperBullet>(), "liveTime", 3f);
+		bullet.C<Rigidbody>().useGravity = false;
+		bullet.C<SphereCollider>().radius = 0.1f;
 		var sniper = Obj("Sniper", l.World, typeof(SniperController)).At(160f, 106f, 215f);
 		sniper.Anim("Idle", "ThrowBullet:1>Idle");
 		var s = sniper.C<SniperController>();

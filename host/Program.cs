@@ -117,6 +117,17 @@ public static class HostCommands
 			case "screen":
 				PrintScreen();
 				break;
+			case "sounds":
+				PrintSounds();
+				break;
+			case "graphics":
+				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "screen {0}x{1}, fog {2}..{3}, LOD bias {4:0.##}, far clip: {5}", UnityEngine.Screen.width, UnityEngine.Screen.height,
+					RenderSettings.fogStartDistance, RenderSettings.fogEndDistance, QualitySettings.lodBias,
+					string.Join(", ", UnityEngine.Object.FindObjectsOfType<Camera>().Select(c => string.Format(CultureInfo.InvariantCulture, "{0} {1}", c.name, c.farClipPlane)))));
+				break;
+			case "pause":
+				PlayerLoop.ApplicationPause(rest == "on");
+				break;
 			default:
 				Console.WriteLine("unknown command: " + command);
 				break;
@@ -386,23 +397,61 @@ public static class HostCommands
 			if (text != null && text.enabled && !label && !string.IsNullOrEmpty(text.text))
 				Console.WriteLine("[Text] " + go.name + ": " + Flat(text.text));
 			var button = go.GetComponent<Button>();
-			if (button != null && button.enabled)
+			if (button != null)   // a switched-off button still shows, it only takes no clicks
 			{
 				var caption = go.GetComponentInChildren<Text>();
-				Console.WriteLine("[Button] " + go.name + (caption != null && !string.IsNullOrEmpty(caption.text) ? ": " + Flat(caption.text) : ""));
+				Console.WriteLine("[Button] " + go.name + (caption != null && !string.IsNullOrEmpty(caption.text) ? ": " + Flat(caption.text) : "") + Tint(go) + State(go) + (button.enabled ? "" : " (off)"));
 			}
 			var image = go.GetComponent<Image>();
 			if (image != null && image.enabled && image.fillAmount < 1f)
 				Console.WriteLine("[Image] " + go.name + " fill=" + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
+			// A picture placed on a picture (a marker on a map): where it is, and its turn if any.
+			if (image != null && image.enabled && parent != null && parent.GetComponent<Image>() != null && ((RectTransform)go.transform).anchoredPosition != Vector2.zero)
+				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[Image] {0} at ({1:0.#}, {2:0.#}){3}", go.name, ((RectTransform)go.transform).anchoredPosition.x,
+					((RectTransform)go.transform).anchoredPosition.y, go.transform.eulerAngles.z != 0f ? string.Format(CultureInfo.InvariantCulture, " turned {0:0}", go.transform.eulerAngles.z) : ""));
 			var input = go.GetComponent<InputField>();
 			if (input != null && input.enabled)
 				Console.WriteLine("[InputField] " + go.name + ": " + input.text);
 		}
 	}
 
+	// ---- sounds: every active audio source, its clip and the one-shots still sounding ----
+	static void PrintSounds()
+	{
+		foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+		{
+			var shots = source.PlayingOneShots;
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[Audio] {0}:{1}{2}{3} volume {4:0.##}{5}", source.name,
+				source.clip != null ? " " + source.clip.name + (source.isPlaying ? " playing" : " not playing") : "",
+				shots.Length > 0 ? " one-shot " + string.Join(",", shots.Select(c => c.name)) : "", source.loop ? " loop" : "", source.volume, source.mute ? " muted" : ""));
+		}
+	}
+
 	static string Flat(string text)
 	{
 		return text.Replace("\n", "\\n");
+	}
+
+	// A button's animation away from its default state (e.g. the notepad's new-entry mark).
+	static string State(GameObject go)
+	{
+		var animator = go.GetComponent<Animator>();
+		var controller = animator != null && animator.isActiveAndEnabled ? animator.runtimeAnimatorController : null;
+		if (controller == null)
+			return "";
+		int hash = animator.GetCurrentAnimatorStateInfo(0).shortNameHash;
+		string state = controller.lengths.Keys.Concat(controller.exits.Keys).FirstOrDefault(n => Animator.StringToHash(n) == hash);
+		return state == null || state == controller.defaultState ? "" : " (" + state + ")";
+	}
+
+	// A button's image tinted away from white (a gamepad highlight, a greyed offer).
+	static string Tint(GameObject go)
+	{
+		var image = go.GetComponent<Image>();
+		if (image == null || image.color == Color.white)
+			return "";
+		var c = image.color;
+		return string.Format(CultureInfo.InvariantCulture, " (tint {0:0.##};{1:0.##};{2:0.##})", c.r, c.g, c.b);
 	}
 
 	// Console output kept for Run's return value while it still goes to the console.

@@ -14,6 +14,26 @@ namespace UnityEngine
 		public Dictionary<string, string> exits = new Dictionary<string, string>();      // state -> next state once it has played through
 		public Dictionary<string, string> triggers = new Dictionary<string, string>();   // "state/trigger" -> next state
 
+		// As a prefab writes it: "Default State:length>Next From/trigger>Next ..." (space-separated; length 1 if not given).
+		public static RuntimeAnimatorController Parse(string spec)
+		{
+			string[] parts = spec.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+			var controller = new RuntimeAnimatorController { defaultState = parts.Length > 0 ? parts[0] : "" };
+			for (int i = 1; i < parts.Length; i++)
+			{
+				string name = parts[i], next = null;
+				int arrow = name.IndexOf('>');
+				if (arrow >= 0) { next = name.Substring(arrow + 1); name = name.Substring(0, arrow); }
+				if (name.IndexOf('/') >= 0) { controller.triggers[name] = next; continue; }
+				int colon = name.IndexOf(':');
+				float length = colon >= 0 ? float.Parse(name.Substring(colon + 1), System.Globalization.CultureInfo.InvariantCulture) : 1f;
+				if (colon >= 0) name = name.Substring(0, colon);
+				controller.lengths[name] = length;
+				if (next != null) controller.exits[name] = next;
+			}
+			return controller;
+		}
+
 		internal string NameOf(int hash)
 		{
 			var names = new List<string> { defaultState };
@@ -49,7 +69,8 @@ namespace UnityEngine
 
 		public static int StringToHash(string name)
 		{
-			var bytes = Encoding.UTF8.GetBytes(name);
+			// a null name hashes as the empty one (an NPC loaded mid-attack asks for its unset attack state)
+			var bytes = Encoding.UTF8.GetBytes(name ?? "");
 			return (int)Crc32.Compute(bytes, 0, bytes.Length);
 		}
 

@@ -40,8 +40,12 @@ namespace UnityEngine
 
 		public static void Quit() => PlayerLoop.QuitRequested = true;
 		public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
-		// no renderer, so no picture: the request is logged
-		public static void CaptureScreenshot(string filename) => Debug.Log("CaptureScreenshot: " + filename);
+		// nothing is drawn: the screen's picture is a blank PNG of its size (the file is logged)
+		public static void CaptureScreenshot(string filename)
+		{
+			File.WriteAllBytes(filename, new Texture2D(Screen.width, Screen.height).EncodeToPNG());
+			Debug.Log("CaptureScreenshot: " + filename);
+		}
 
 		public static int loadedLevel => SceneManager.GetActiveScene().buildIndex;
 		public static string loadedLevelName => SceneManager.GetActiveScene().name;

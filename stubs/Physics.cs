@@ -63,7 +63,10 @@ namespace UnityEngine
 			hit = default;
 			Vector3 o = transform.InverseTransformPoint(ray.origin), far = transform.InverseTransformPoint(ray.origin + ray.direction);
 			var local = new Ray(o, far - o);
-			if (!new Bounds(LocalCenter, LocalSize).IntersectRay(local, out float d)) return false;
+			Bounds box = new Bounds(LocalCenter, LocalSize);
+			// as in Unity, a ray that starts inside a collider does not detect it
+			if (o.x > box.min.x && o.x < box.max.x && o.y > box.min.y && o.y < box.max.y && o.z > box.min.z && o.z < box.max.z) return false;
+			if (!box.IntersectRay(local, out float d)) return false;
 			Vector3 p = transform.TransformPoint(local.GetPoint(d));
 			float dist = Vector3.Distance(ray.origin, p);
 			if (dist > max) return false;

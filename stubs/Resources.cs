@@ -1,5 +1,8 @@
 // Stands in for UnityEngine.Resources: files under <app>/Resources; "<path>.prefab" (plain XML, see DESIGN.md) is a
-// GameObject template kept out of the scene, any other file (.xml...) a TextAsset.
+// GameObject template kept out of the scene, any other file (.xml...) a TextAsset. In a prefab, a reference value is a
+// child path ("." = root), "@path" for another Resources asset, or for art (AudioClip, Sprite...) a blank one's name;
+// lists/arrays of references are comma-separated; an Animator's runtimeAnimatorController is its spec (see
+// RuntimeAnimatorController.Parse).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -123,8 +126,20 @@ namespace UnityEngine
 			if (f == null && (p == null || !p.CanWrite)) throw new FormatException("Prefab: " + target.GetType().Name + " has no field " + name);
 			Type type = f != null ? f.FieldType : p.PropertyType;
 			Action<object> assign = v => { if (f != null) f.SetValue(target, v); else p.SetValue(target, v); };
-			if (typeof(Object).IsAssignableFrom(type))
-				refs.Add(new KeyValuePair<Action<Object>, KeyValuePair<Type, string>>(o => assign(o), new KeyValuePair<Type, string>(type, value)));
+			Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+			if (type == typeof(RuntimeAnimatorController))
+				assign(RuntimeAnimatorController.Parse(value));
+			else if (typeof(Object).IsAssignableFrom(type))
+				Ref(refs, type, value, o => assign(o));
+			else if (element != null && typeof(Object).IsAssignableFrom(element))
+			{
+				// a list of references: each a child path or an "@asset"
+				string[] parts = value.Length == 0 ? new string[0] : value.Split(',');
+				var list = (System.Collections.IList)Activator.CreateInstance(type.IsArray ? typeof(List<>).MakeGenericType(element) : type);
+				for (int i = 0; i < parts.Length; i++) { list.Add(null); int at = i; Ref(refs, element, parts[i].Trim(), o => list[at] = o); }
+				if (!type.IsArray) assign(list);
+				else refs.Add(new KeyValuePair<Action<Object>, KeyValuePair<Type, string>>(o => { Array arr = Array.CreateInstance(element, list.Count); list.CopyTo(arr, 0); assign(arr); }, new KeyValuePair<Type, string>(typeof(GameObject), ".")));
+			}
 			else if (type.IsArray)
 			{
 				string[] parts = value.Length == 0 ? new string[0] : value.Split(',');
@@ -133,6 +148,14 @@ namespace UnityEngine
 				assign(arr);
 			}
 			else assign(Convert(value, type));
+		}
+
+		// a reference: "@path" is another Resources asset (e.g. "@Items/bangage"), anything else a child path inside the prefab
+		static void Ref(List<KeyValuePair<Action<Object>, KeyValuePair<Type, string>>> refs, Type type, string value, Action<Object> assign)
+		{
+			if (value.StartsWith("@")) assign(Load(value.Substring(1), type));
+			else if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) assign((Object)Serialization.Blank(type, value, null, 0)); // missing art: a blank one
+			else refs.Add(new KeyValuePair<Action<Object>, KeyValuePair<Type, string>>(assign, new KeyValuePair<Type, string>(type, value)));
 		}
 
 		internal static object Convert(string s, Type t)

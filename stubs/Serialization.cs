@@ -58,7 +58,7 @@ namespace UnityEngine
 			}
 		}
 
-		static object Blank(Type t, string fieldName, GameObject owner, int depth)
+		internal static object Blank(Type t, string fieldName, GameObject owner, int depth)
 		{
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);

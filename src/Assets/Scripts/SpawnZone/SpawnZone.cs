@@ -61,7 +61,7 @@ public class SpawnZone : MyBehaviour {
     }
 
     void WaitSpawnNPC () {
-        if (CountAlreadySpawned < maxNPCSpawned && countDelayedSpawned < maxNPCSpawned) {
+        if (CountAlreadySpawned + countDelayedSpawned < maxNPCSpawned) {
             SpawnNPCInRandomPoint();
         }
     }
@@ -146,6 +146,7 @@ public class SpawnZone : MyBehaviour {
     void OnChangedStoryPhase () {
         if (InExclusion) {
             RemoveAllInThisArea();
+            StartCoroutine(WaitAllSpawnedAndRemove());
         }
     }
 

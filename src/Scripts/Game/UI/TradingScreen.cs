@@ -277,7 +277,7 @@ public class TradingScreen : MyBehaviour
 
         if (typeSelected == TypeSelected.Player)
         {
-            itemCost.text = string.Format(UIText.Instance.GetTextFromDict("inventoryCost"), this.selected.Cost);
+            itemCost.text = string.Format(UIText.Instance.GetTextFromDict("inventoryCost"), this.costSaleItem);
         }
 
         itemDescription.text = this.GetFullDescription();
@@ -344,7 +344,7 @@ public class TradingScreen : MyBehaviour
         count++;
         count = Mathf.Clamp(count, 1, currentMax);
         countItems.text = count.ToString();
-        itemCost.text = string.Format(UIText.Instance.GetTextFromDict("inventoryCost"), count * selected.Cost);
+        itemCost.text = string.Format(UIText.Instance.GetTextFromDict("inventoryCost"), count * (typeSelected == TypeSelected.Player ? costSaleItem : selected.Cost));
     }
 
     public void MinItemsCount()
@@ -353,7 +353,7 @@ public class TradingScreen : MyBehaviour
         count--;
         count = Mathf.Clamp(count, 1, currentMax);
         countItems.text = count.ToString();
-        itemCost.text = string.Format(UIText.Instance.GetTextFromDict("inventoryCost"), count * selected.Cost);
+        itemCost.text = string.Format(UIText.Instance.GetTextFromDict("inventoryCost"), count * (typeSelected == TypeSelected.Player ? costSaleItem : selected.Cost));
     }
 
     int currentMax

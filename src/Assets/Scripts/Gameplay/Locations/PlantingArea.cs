@@ -27,9 +27,11 @@ public class PlantingArea : MyBehaviour
 
 	public bool PlantSupport()
 	{
+		Vector3 landingPosition = playerTransform.position;
+		landingPosition.y--;
 		foreach (var item in landedPlants)
 		{
-			if (Vector3.Distance(item.cacheTransform.position, playerTransform.position) < minDistanceBetweenPlants)
+			if (Vector3.Distance(item.cacheTransform.position, landingPosition) < minDistanceBetweenPlants)
 			{
 				return false;
 			}

@@ -557,7 +557,7 @@ public class SaveGameManager : MyBehaviour
 
                 if (npc.Health == 0)
                 {
-                    XmlAttribute dialogPhase = locationNPCNode.OwnerDocument.CreateAttribute("dPh");
+                    XmlAttribute dialogPhase = locationNPCNode.OwnerDocument.CreateAttribute("timeDead");
                     dialogPhase.Value = npc.TimeOfDead.ToString("MM/dd/yyyy HH:mm:ss");
                     component.Attributes.Append(dialogPhase);
                 }
@@ -645,7 +645,7 @@ public class SaveGameManager : MyBehaviour
 
             if (npc.Health == 0)
             {
-                XmlAttribute dialogPhase = currentSaveXML.CreateAttribute("dPh");
+                XmlAttribute dialogPhase = currentSaveXML.CreateAttribute("timeDead");
                 dialogPhase.Value = npc.TimeOfDead.ToString("MM/dd/yyyy HH:mm:ss");
                 component.Attributes.Append(dialogPhase);
             }

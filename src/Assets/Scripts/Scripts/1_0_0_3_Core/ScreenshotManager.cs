@@ -18,7 +18,7 @@ public class ScreenshotManager : MonoBehaviour {
 
 	private void CheckDirectory () {
 		DirectoryInfo gameDirectory = Directory.GetParent (Application.dataPath);
-		this.screenshotsPath = gameDirectory.FullName + "\\screenshots";
+		this.screenshotsPath = gameDirectory.FullName + "/screenshots";
 		if (!Directory.Exists (screenshotsPath)) {
 			Directory.CreateDirectory (screenshotsPath);
 		}
@@ -31,7 +31,7 @@ public class ScreenshotManager : MonoBehaviour {
 
 	private void CreateScreenshot () {
 		if (Input.GetKeyDown (KeyCode.F12)) {
-			string fileName = "\\nuclear screenshot (" + DateTime.Now.ToShortDateString ().Replace("/", ".") + " " + DateTime.Now.ToLongTimeString ().Replace (":", ".") + ").png";
+			string fileName = "/nuclear screenshot (" + DateTime.Now.ToShortDateString ().Replace("/", ".") + " " + DateTime.Now.ToLongTimeString ().Replace (":", ".") + ").png";
 			Application.CaptureScreenshot (screenshotsPath + fileName);
 		}
 	}

@@ -37,6 +37,7 @@ public class LoadGame0_1_01 : MyBehaviour
     {
         GameTimeManager.Instance.GameTime = System.Convert.ToDateTime(XML.getValueFromSingleNode(saveGamePath, "/world", "main", "date"));
         GameUIManager.Instance.ShowGameTime(GameTimeManager.Instance.GameTime);
+        StoryManager.Instance.NonCombatantsDialogesPhases = new Dictionary<string, int>();
     }
 
     void LoadPlayerStats()
@@ -45,6 +46,7 @@ public class LoadGame0_1_01 : MyBehaviour
         PlayerStats.Instance.Hunger = int.Parse(XML.getValueFromSingleNode(saveGamePath, "/params", "main", "hunger"));
         PlayerStats.Instance.Interval = int.Parse(XML.getValueFromSingleNode(saveGamePath, "/params", "upgrade", "interval"));
         PlayerStats.Instance.Money = int.Parse(XML.getValueFromSingleNode(saveGamePath, "/params", "upgrade", "money"));
+        PlayerStats.Instance.LevelsIncreasedFreeScoresForAds = new List<int>();
 
         string[] posXYZ = XML.getValueFromSingleNode(saveGamePath, "/params", "placement", "pos").Split(';');
         Vector3 spawnVector = new Vector3(float.Parse(posXYZ[0]), float.Parse(posXYZ[1]), float.Parse(posXYZ[2]));
@@ -82,7 +84,7 @@ public class LoadGame0_1_01 : MyBehaviour
     void LoadInventoryBag()
     {
         System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
-        xml.Load(saveGamePath);
+        xml.LoadXml(ProtectionManager.Decrypt(System.IO.File.ReadAllText(saveGamePath)));
         foreach (System.Xml.XmlNode node in xml.SelectSingleNode("/section/bag"))
         {
             GameObject obj = GetItemFromResource(node.Attributes["id"].Value);
@@ -123,7 +125,7 @@ public class LoadGame0_1_01 : MyBehaviour
     void LoadDroppedItems()
     {
         System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
-        xml.Load(saveGamePath);
+        xml.LoadXml(ProtectionManager.Decrypt(System.IO.File.ReadAllText(saveGamePath)));
 
         foreach (System.Xml.XmlNode node in xml.SelectSingleNode("//section//items_on_scene//" + Application.loadedLevelName).ChildNodes)
         {
@@ -158,7 +160,7 @@ public class LoadGame0_1_01 : MyBehaviour
             DestroyObject(npc.gameObject);
         }
         System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
-        xml.Load(saveGamePath);
+        xml.LoadXml(ProtectionManager.Decrypt(System.IO.File.ReadAllText(saveGamePath)));
         foreach (System.Xml.XmlNode node in xml.SelectSingleNode("//section//characters//" + Application.loadedLevelName).ChildNodes)
         {
             try
@@ -192,7 +194,7 @@ public class LoadGame0_1_01 : MyBehaviour
         if (System.IO.File.Exists(saveGamePath))
         {
             System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
-            xml.Load(saveGamePath);
+            xml.LoadXml(ProtectionManager.Decrypt(System.IO.File.ReadAllText(saveGamePath)));
             LoadGameManager.Instance.ItemsOnSceneOldData = xml.SelectNodes("section/items_on_scene")[0].ChildNodes;
             LoadGameManager.Instance.CharOnSceneOldData = xml.SelectNodes("section/characters")[0].ChildNodes;
         }

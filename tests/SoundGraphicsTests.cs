@@ -1,0 +1,151 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Xunit;
+
+// J34-J38: sound, graphics quality, screenshot, FPS counter, analytics and interstitial ads, through the host's levels.
+public class SoundGraphicsTests : IDisposable
+{
+	readonly string data = Path.Combine(Path.GetTempPath(), "ns-test-" + Guid.NewGuid().ToString("N"));
+
+	public void Dispose()
+	{
+		Advertisement.TestAdReady = false;
+		PlayerLoop.Reset();
+		Screen.SetResolution(1280, 720, true);
+		Directory.Delete(data, true);
+	}
+
+	static string Run(params string[] lines)
+	{
+		string all = "";
+		foreach (string line in lines)
+			all += HostCommands.Run(line);
+		return all;
+	}
+
+	// The host started on the test's own data folder, the menu unlocked.
+	string Start()
+	{
+		Directory.CreateDirectory(data);
+		Environment.SetEnvironmentVariable("NS_DATA_PATH", data);
+		PlayerLoop.Reset();
+		return HostCommands.Boot() + Run("type field tobealone", "call LockScreen.ButtonEnter_Click");
+	}
+
+	// From the menu: a new game in the start level.
+	static string NewGame()
+	{
+		return Run("call MainMenuManager.ButtonNewGame_Click", "frames 10");
+	}
+
+	// Back to the menu, unlocked.
+	static string ToMenu()
+	{
+		return Run("call GameUIManager.ExitToMenu", "type field tobealone", "call LockScreen.ButtonEnter_Click");
+	}
+
+	[Fact]
+	public void J34_MusicAmbienceAndEffectsPlayFadeWhileFrozenAndMute()
+	{
+		Start();
+		NewGame();
+		Assert.Contains("[Audio] BackTheme: forestTheme playing loop volume 1\n", Run("sounds"));
+		var ambience = GameObject.Find("BackEffects").GetComponent<AudioSource>();
+		for (int i = 0; i < 660 && !ambience.isPlaying; i++)
+			PlayerLoop.Frame();
+		Assert.Contains("[Audio] BackEffects: backSFX playing", Run("sounds"));
+
+		Run("look weapon_pipe(Clone)", "click ActionButton", "click ButtonInventory");
+		Assert.Contains("[Audio] SourceUI: one-shot clipOpenInv", Run("sounds"));
+		Assert.Contains("[Audio] BackTheme: forestTheme not playing loop volume 0.03", Run("frames 40", "sounds"));
+		Run("click Bag/Slot1", "click DescButton1", "click InventoryPanel/ButtonClose", "frames 10");
+		string sounds = Run("call GameUIManager.ButtonAttack_Click", "sounds");
+		Assert.Contains("[Audio] SourceSFX: one-shot swing", sounds);
+		Assert.Contains("[Audio] BackTheme: forestTheme playing loop volume 1\n", sounds);
+
+		Run("call GameUIManager.ShowEndGamePopup");
+		Assert.Contains("[Audio] BackTheme: forestTheme playing loop volume 1 muted", Run("sounds"));
+		ToMenu();
+		Assert.False(GameObject.Find("SourceUI").GetComponent<AudioSource>().mute);
+	}
+
+	[Fact]
+	public void MusicOffMutesEveryLevelSource()
+	{
+		Start();
+		Run("call MainMenuManager.ButtonSettings_Click", "call MenuSettingsPopup.ButtonMusic_Click");
+		NewGame();
+		foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+			Assert.True(source.mute, source.name);
+		Assert.Contains("[Audio] BackTheme: forestTheme playing loop volume 1 muted", Run("sounds"));
+	}
+
+	[Fact]
+	public void J35_QualityLevelAppliedOnLevelStart()
+	{
+		Start();
+		NewGame();
+		Assert.Contains("screen 1280x720, fog 70..75, LOD bias 1.2, far clip: Main Camera 80,", Run("graphics"));
+		Assert.Equal(75f, GameObject.Find("FogPlane").transform.localPosition.z);
+
+		ToMenu();
+		Run("call MainMenuManager.ButtonSettings_Click", "call MenuSettingsPopup.ButtonGraphic_Click");
+		NewGame();
+		Assert.Contains("screen 640x360, fog 35..40, LOD bias 0.94, far clip: Main Camera 45,", Run("graphics"));
+		Assert.Equal(40f, GameObject.Find("FogPlane").transform.localPosition.z);
+
+		ToMenu();
+		Run("call MainMenuManager.ButtonSettings_Click", "call MenuSettingsPopup.ButtonGraphic_Click");
+		NewGame();
+		Assert.Contains("screen 854x480, fog 45..50, LOD bias 1.01, far clip: Main Camera 55,", Run("graphics"));
+	}
+
+	[Fact]
+	public void J36_F12WritesABlankPngNamedByDateAndTime()
+	{
+		Start();
+		NewGame();
+		string log = Run("key F12");
+		string folder = Path.Combine(Directory.GetParent(Application.dataPath).FullName, "screenshots");
+		string file = Path.Combine(folder, "nuclear screenshot (" + DateTime.Now.ToShortDateString().Replace("/", ".") + " ");
+		int at = log.IndexOf(file);
+		Assert.True(at >= 0, log);
+		string path = log.Substring(at, log.IndexOf(".png", at) + 4 - at);
+		byte[] png = File.ReadAllBytes(path);
+		File.Delete(path);
+		Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(png, 1, 3));
+		Assert.Equal(Screen.width, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
+		Assert.Equal(Screen.height, png[20] << 24 | png[21] << 16 | png[22] << 8 | png[23]);
+	}
+
+	[Fact]
+	public void J37_FpsCounterShowsTheFrameRate()
+	{
+		Start();
+		NewGame();
+		Assert.Contains("[Text] FPS: 60\n", Run("frames 2", "screen"));
+	}
+
+	[Fact]
+	public void J38_AnalyticsAndEveryThirdLoadShowsAnInterstitial()
+	{
+		Assert.Contains("Analytics: LogScreen MainMenu", Start());
+		string log = NewGame();
+		Assert.Contains("Analytics: LogScreen l2_forest", log);
+		Assert.Contains("Analytics: LogEvent Story/StartGame/", log);
+		Assert.Contains("Analytics: StopSession", Run("pause on"));
+		Assert.Contains("Analytics: StartSession", Run("pause off"));
+		Assert.Contains("Analytics: LogEvent BuyItem/", Run("call TradingScreen.Open npc_people_trader", "click TraderItems/Slot1", "click ActionSelected"));
+		Assert.Equal(0, PlayerPrefs.GetInt("adsCounter"));
+
+		Advertisement.TestAdReady = true;
+		for (int load = 1; load <= 3; load++)
+		{
+			ToMenu();
+			log = NewGame();
+			Assert.Equal(load == 3, log.Contains("Analytics: LogEvent Ads/Mandatory/0/0"));
+		}
+	}
+}
