@@ -9,22 +9,9 @@ using UnityEngine.Advertisements;
 using Xunit;
 
 // J26 talk, J17 trade, J18 repair: a village save loaded from the menu, the player walks up to the NPC and talks.
-public class DialogTests : IDisposable
+public class DialogTests : GameTest
 {
 	const string Trader = "npc_people_trader", Mechanic = "npc_people_mechanic", Healer = "npc_people_healer", Merchant = "noncombatants_vilage_trader_1/NPC";
-	readonly string data = Path.Combine(Path.GetTempPath(), "ns-dialog-" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		Advertisement.TestAdReady = false;
-		Advertisement.TestShowResult = ShowResult.Skipped;
-		PlayerLoop.Reset();
-		if (Directory.Exists(data))
-			Directory.Delete(data, true);
-	}
-
-	static string Run(string line) { return HostCommands.Run(line); }
-	static string Ui(string key) { return UIText.Instance.GetTextFromDict(key); }
 	static int Money { get { return PlayerStats.Instance.Money; } }
 	static bool InBag(string id, int count = 1) { return ItemsManager.Instance.ContainItemInBag(id, count); }
 	static PeopleController Npc(string id) { return GameObject.Find(id).GetComponent<PeopleController>(); }
@@ -34,8 +21,6 @@ public class DialogTests : IDisposable
 	// (2.5 m) of the player; loaded from the menu.
 	void Load(int phase, int money, int health, string bag, int[] dlg, string outfit = "")
 	{
-		Directory.CreateDirectory(Path.Combine(data, "saves"));
-		Environment.SetEnvironmentVariable("NS_DATA_PATH", data);
 		string items = string.Concat(bag.Split(';').Where(s => s.Length > 0).Select((s, i) =>
 		{
 			string[] p = s.Split(':');
@@ -54,14 +39,7 @@ public class DialogTests : IDisposable
 			+ "<items_on_scene>" + levels + "</items_on_scene><characters><l1_vilage>" + people + "</l1_vilage><l2_forest/><l3_swamp/><l4_sawmill/><l5_cave/></characters>"
 			+ "<nonCombatants><l1_vilage><npc name=\"noncombatants_vilage_trader_1\" pos=\"100;50;297.5\" rot=\"0;0;0\" got=\"True\" index=\"0\" date=\"06/10/2016 20:00:00\"/></l1_vilage></nonCombatants>"
 			+ "<planted>" + levels + "</planted><behaviour currentPhase=\"" + phase + "\" notepadLastPhase=\"" + phase + "\"/></section>";
-		string path = Path.Combine(data, "saves", "village.xml");
-		File.WriteAllText(path, ProtectionManager.Encrypt(xml));
-		PlayerLoop.Reset();
-		HostCommands.Boot();
-		Run("type field tobealone");
-		Run("call LockScreen.ButtonEnter_Click");
-		Run("call MainMenuManager.LoadGame " + path);
-		Run("frames 60");
+		LoadSave("village", xml, 60);
 	}
 
 	// Look at the NPC and press the action button ("Speak").
@@ -104,7 +82,7 @@ public class DialogTests : IDisposable
 		Assert.Equal(StoryManager.StoryPhase.SpeakFirstWithHiller, StoryManager.Instance.CurrentPhase);
 		Assert.Equal(1, Npc(Healer).NowDialogPhase);
 		Assert.Equal(3, Npc(Mechanic).NowDialogPhase);
-		Assert.True(File.Exists(Path.Combine(data, "saves", "speakFirstWithHiller.xml")));
+		Assert.True(File.Exists(SavePath("speakFirstWithHiller")));
 		Assert.False(DialogScreen.Instance.IsDialogVisible);
 		Assert.Equal(1f, Time.timeScale);
 	}

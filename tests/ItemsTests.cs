@@ -1,42 +1,14 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Xml;
 using NuclearSunset.Behaviour.Inventory.Types;
 using UnityEngine;
 using Xunit;
 
 // Items (issue 6): pick up (J14), the inventory screen (J15), corpse loot (J16), planting (J19).
-public class ItemsTests : IDisposable
+public class ItemsTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "ns-test-" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		PlayerLoop.Reset();
-		Directory.Delete(data, true);
-	}
-
-	static string Run(params string[] lines)
-	{
-		string all = "";
-		foreach (var line in lines)
-			all += HostCommands.Run(line);
-		return all;
-	}
-
-	void Menu()
-	{
-		Directory.CreateDirectory(Path.Combine(data, "saves"));
-		Environment.SetEnvironmentVariable("NS_DATA_PATH", data);
-		PlayerLoop.Reset();
-		HostCommands.Boot();
-		Run("type field tobealone", "call LockScreen.ButtonEnter_Click");
-	}
-
 	void NewGame()
 	{
-		Menu();
+		Start();
 		Run("call MainMenuManager.ButtonNewGame_Click", "frames 300");
 	}
 
@@ -44,21 +16,12 @@ public class ItemsTests : IDisposable
 	// bolts and a crossbow in the bag, a dead bandit with loot 2 m east of the player, and the given plants.
 	void Village(string planted = "")
 	{
-		var doc = new XmlDocument();
-		doc.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "start.xml"));
-		var main = (XmlElement)doc.SelectSingleNode("section/world/main");
-		main.SetAttribute("loc", "l1_vilage");
-		main.SetAttribute("date", "06/07/2016 12:00:00");
-		((XmlElement)doc.SelectSingleNode("section/params/placement")).SetAttribute("pos", "70;50;356");
-		doc.SelectSingleNode("section/bag").InnerXml = "<item0 id=\"nouse_sprouts_food_start_game\" st=\"1\" c=\"3\"/><item1 id=\"bangage\" st=\"1\" c=\"1\"/>"
-			+ "<item2 id=\"outfit_jacket\" st=\"0.8\" c=\"1\"/><item3 id=\"ammo_bolt\" st=\"1\" c=\"2\"/><item4 id=\"weapon_crossbow\" st=\"1\" c=\"1\"/>";
-		doc.SelectSingleNode("section/characters/l1_vilage").InnerXml += "<npc1 id=\"npc_people_enemy_forest_1\" pos=\"72;50;356\" rot=\"0;0;0\" health=\"0\" "
-			+ "corpseItems=\"food_meat:1;ammo_bolt:1;weapon_axe:0.5\" type=\"p\" agg=\"True\" st=\"0\" money=\"0\" dPh=\"0\" timeDead=\"06/07/2016 11:55:00\"/>";
-		doc.SelectSingleNode("section/planted/l1_vilage").InnerXml = planted;
-		((XmlElement)doc.SelectSingleNode("section/behaviour")).SetAttribute("currentPhase", ((int)StoryManager.StoryPhase.Planting).ToString());
-		Menu();
-		File.WriteAllText(Path.Combine(data, "saves", "village.xml"), ProtectionManager.Encrypt(doc.OuterXml));
-		Run("call MainMenuManager.ButtonLoadGame_Click", "click SaveField(Clone)", "frames 120");
+		LoadSave("village", StartFile("world/main@loc=l1_vilage", "world/main@date=06/07/2016 12:00:00", "params/placement@pos=70;50;356",
+			"bag=<item0 id=\"nouse_sprouts_food_start_game\" st=\"1\" c=\"3\"/><item1 id=\"bangage\" st=\"1\" c=\"1\"/>"
+			+ "<item2 id=\"outfit_jacket\" st=\"0.8\" c=\"1\"/><item3 id=\"ammo_bolt\" st=\"1\" c=\"2\"/><item4 id=\"weapon_crossbow\" st=\"1\" c=\"1\"/>",
+			"characters/l1_vilage+=<npc1 id=\"npc_people_enemy_forest_1\" pos=\"72;50;356\" rot=\"0;0;0\" health=\"0\" "
+			+ "corpseItems=\"food_meat:1;ammo_bolt:1;weapon_axe:0.5\" type=\"p\" agg=\"True\" st=\"0\" money=\"0\" dPh=\"0\" timeDead=\"06/07/2016 11:55:00\"/>",
+			"planted/l1_vilage=" + planted, "behaviour@currentPhase=" + (int)StoryManager.StoryPhase.Planting).OuterXml, 120, true);
 	}
 
 	static InventoryContent Inv { get { return ItemsManager.Instance.ItemsInInventory; } }

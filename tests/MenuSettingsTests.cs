@@ -1,38 +1,9 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // J5-J7: the main menu's settings, VK button and gamepad list, through the host's MainMenu.
-public class MenuSettingsTests : IDisposable
+public class MenuSettingsTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "ns-test-" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		PlayerLoop.Reset();
-		GameSettings.GamepadEnabled = false;
-		Directory.Delete(data, true);
-	}
-
-	// A (re)start of the host on the test's own data folder, the menu unlocked.
-	void Start()
-	{
-		Directory.CreateDirectory(data);
-		Environment.SetEnvironmentVariable("NS_DATA_PATH", data);
-		PlayerLoop.Reset();
-		HostCommands.Boot();
-		Run("type field tobealone", "call LockScreen.ButtonEnter_Click");
-	}
-
-	static string Run(params string[] lines)
-	{
-		string all = "";
-		foreach (string line in lines)
-			all += HostCommands.Run(line);
-		return all;
-	}
-
 	static bool Muted(string source)
 	{
 		return GameObject.Find(source).GetComponent<AudioSource>().mute;

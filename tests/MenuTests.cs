@@ -5,48 +5,22 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The engine stand-in is static: tests that drive it must run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
-public class MenuTests : IDisposable
+public class MenuTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "ns-test-" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		PlayerLoop.Reset();
-		Directory.Delete(data, true);
-	}
-
-	// The test's own data folder (saves, PlayerPrefs) and a fresh engine, then the host's start: MainMenu.
-	void Start()
-	{
-		Directory.CreateDirectory(data);
-		Environment.SetEnvironmentVariable("NS_DATA_PATH", data);
-		PlayerLoop.Reset();
-		HostCommands.Boot();
-	}
-
-	static string Unlock()
-	{
-		HostCommands.Run("type field tobealone");
-		return HostCommands.Run("call LockScreen.ButtonEnter_Click");
-	}
-
 	[Fact]
 	public void J1_LockScreenOpensOnlyForTheRightWord()
 	{
-		Start();
-		Assert.Contains("[Button] ButtonEnter", HostCommands.Run("screen"));
+		Start(false);
+		Assert.Contains("[Button] ButtonEnter", Run("screen"));
 
-		HostCommands.Run("type field wrong");
-		HostCommands.Run("call LockScreen.ButtonEnter_Click");
-		Assert.Contains("[Button] ButtonEnter", HostCommands.Run("screen"));
-		Assert.Contains("lock screen is up", HostCommands.Run("call MainMenuManager.ButtonNewGame_Click"));
+		Run("type field wrong");
+		Run("call LockScreen.ButtonEnter_Click");
+		Assert.Contains("[Button] ButtonEnter", Run("screen"));
+		Assert.Contains("lock screen is up", Run("call MainMenuManager.ButtonNewGame_Click"));
 		Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 
 		Unlock();
-		string screen = HostCommands.Run("screen");
+		string screen = Run("screen");
 		Assert.DoesNotContain("ButtonEnter", screen);
 		Assert.Contains("[Button] ButtonNewGame", screen);
 	}
@@ -55,28 +29,25 @@ public class MenuTests : IDisposable
 	public void J2_MenuShowsTheNextTipEachStartAndTheListOpensAnArticle()
 	{
 		Start();
-		Unlock();
-		Assert.Contains("[Text] ArticleText: " + UIText.Instance.GetTextFromDict("mainMenuHelp1Body"), HostCommands.Run("screen"));
+		Assert.Contains("[Text] ArticleText: " + Ui("mainMenuHelp1Body"), Run("screen"));
 
 		Start();
-		Unlock();
-		Assert.Contains("[Text] ArticleText: " + UIText.Instance.GetTextFromDict("mainMenuHelp2Body"), HostCommands.Run("screen"));
+		Assert.Contains("[Text] ArticleText: " + Ui("mainMenuHelp2Body"), Run("screen"));
 
-		HostCommands.Run("click ButtonLearnMore");
-		string list = HostCommands.Run("screen");
+		Run("click ButtonLearnMore");
+		string list = Run("screen");
 		for (int i = 1; i <= 7; i++)
-			Assert.Contains(UIText.Instance.GetTextFromDict("mainMenuHelp" + i + "Head"), list);
-		HostCommands.Run("click HelpListField(Clone)#5");
-		Assert.Contains("[Text] ArticleText: " + UIText.Instance.GetTextFromDict("mainMenuHelp5Body"), HostCommands.Run("screen"));
+			Assert.Contains(Ui("mainMenuHelp" + i + "Head"), list);
+		Run("click HelpListField(Clone)#5");
+		Assert.Contains("[Text] ArticleText: " + Ui("mainMenuHelp5Body"), Run("screen"));
 	}
 
 	[Fact]
 	public void J3_NewGameStartsTheFirstLevelFromTheStartFile()
 	{
 		Start();
-		Unlock();
-		HostCommands.Run("call MainMenuManager.ButtonNewGame_Click");
-		HostCommands.Run("frames 300");
+		Run("call MainMenuManager.ButtonNewGame_Click");
+		Run("frames 300");
 
 		string save = Path.Combine(data, "saves", "start.xml");
 		Assert.True(File.Exists(save));
@@ -88,7 +59,7 @@ public class MenuTests : IDisposable
 		DateTime start = Convert.ToDateTime(XML.getValueFromSingleNode(save, "/world", "main", "date"));
 		DateTime now = GameTimeManager.Instance.GameTime;
 		Assert.InRange(now, start, start.AddMinutes(5));
-		string screen = HostCommands.Run("screen");
+		string screen = Run("screen");
 		Assert.Contains("[Text] TextDate: " + now.ToString("dd.MM.yyyy"), screen);
 		Assert.Contains("[Text] TextTime: " + now.ToString("HH:mm"), screen);
 		Assert.Contains("[Text] HintText: " + HelpText.Instance.GetTextFromDict("help11"), screen);

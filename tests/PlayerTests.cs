@@ -1,27 +1,14 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
-using System.Xml;
 using NuclearSunset.Behaviour.Inventory.Types;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
 // The player's jobs (J20-J25): fight, stats panel, health and hunger, time of day, sleep, movement.
-public class PlayerTests : IDisposable
+public class PlayerTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "ns-test-" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		Advertisement.TestAdReady = false;
-		Advertisement.TestShowResult = ShowResult.Skipped;
-		PlayerLoop.Reset();
-		Directory.Delete(data, true);
-	}
-
 	// The village at noon in a quiet story phase, full health.
 	static readonly string[] Village = { "world/main@loc=l1_vilage", "world/main@date=06/06/2016 12:00:00", "params/placement@pos=100;50;300",
 		"params/main@health=100", "behaviour@currentPhase=3" };
@@ -33,43 +20,16 @@ public class PlayerTests : IDisposable
 	// saved in the data folder and loaded from the menu's list.
 	void Play(params string[] edits)
 	{
-		Directory.CreateDirectory(Path.Combine(data, "saves"));
-		Environment.SetEnvironmentVariable("NS_DATA_PATH", data);
-		PlayerLoop.Reset();
-		HostCommands.Boot();
-		var doc = new XmlDocument();
-		doc.LoadXml(Resources.Load<TextAsset>("start").text);
-		var npcs = doc.SelectSingleNode("/section/characters/l1_vilage");
-		foreach (var edit in Village.Concat(edits))
-		{
-			int at = edit.IndexOf('@'), eq = edit.IndexOf('=');
-			if (edit.StartsWith("+"))
-			{
-				var npc = (XmlElement)npcs.AppendChild(doc.CreateElement("npc" + npcs.ChildNodes.Count));
-				foreach (var a in new[] { "id=" + edit.Substring(1, at - 1), "pos=" + edit.Substring(at + 1), "rot=0;180;0", "health=50", "corpseItems=", "type=p", "agg=True", "st=0", "money=0", "dPh=0" })
-					npc.SetAttribute(a.Substring(0, a.IndexOf('=')), a.Substring(a.IndexOf('=') + 1));
-			}
-			else
-				((XmlElement)doc.SelectSingleNode("/section/" + edit.Substring(0, at))).SetAttribute(edit.Substring(at + 1, eq - at - 1), edit.Substring(eq + 1));
-		}
-		File.WriteAllText(Path.Combine(data, "saves", "test.xml"), ProtectionManager.Encrypt(doc.OuterXml));
-		Run("type field tobealone", "call LockScreen.ButtonEnter_Click", "call MainMenuManager.ButtonLoadGame_Click", "click SaveField(Clone)", "frames 2");
+		int n = 0;   // the start file holds npc0 there
+		var doc = StartFile(Village.Concat(edits).Select(e => !e.StartsWith("+") ? e : "characters/l1_vilage+=<npc" + ++n + " id=\"" + e.Substring(1, e.IndexOf('@') - 1)
+			+ "\" pos=\"" + e.Substring(e.IndexOf('@') + 1) + "\" rot=\"0;180;0\" health=\"50\" corpseItems=\"\" type=\"p\" agg=\"True\" st=\"0\" money=\"0\" dPh=\"0\"/>").ToArray());
+		LoadSave("test", doc.OuterXml, 2, true);
 		Assert.Equal(doc.SelectSingleNode("/section/world/main/@loc").Value, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 	}
 
 	static string[] Bolts(int n)
 	{
 		return Enumerable.Range(0, n).Select(i => "belt@a" + i + "=ammo_bolt").ToArray();
-	}
-
-	static string Run(params string[] lines)
-	{
-		return string.Concat(lines.Select(HostCommands.Run));
-	}
-
-	static string Ui(string key)
-	{
-		return UIText.Instance.GetTextFromDict(key);
 	}
 
 	static Transform Player { get { return PlayerStats.Instance.cacheTransform.parent; } }
@@ -80,11 +40,6 @@ public class PlayerTests : IDisposable
 	}
 
 	static int BoltsOnBelt { get { return ItemsManager.Instance.GetCountAmmoOnBelt("ammo_bolt"); } }
-
-	static T Field<T>(object target, string name)
-	{
-		return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-	}
 
 	static void Near(Color expected, Color actual)
 	{

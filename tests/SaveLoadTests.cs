@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml;
 using NuclearSunset.Behaviour.Inventory.Types;
 using UnityEngine;
@@ -10,44 +9,16 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // Saving and loading (J4, J8-J13): saves written by the game or in its format, read back through its load lists.
-public class SaveLoadTests : IDisposable
+public class SaveLoadTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "ns-test-" + Guid.NewGuid().ToString("N"));
 	static readonly string[] Scenes = { "l1_vilage", "l2_forest", "l3_swamp", "l4_sawmill", "l5_cave" };
 
-	public void Dispose()
-	{
-		PlayerLoop.Reset();
-		Directory.Delete(data, true);
-	}
-
-	static string Run(params string[] lines)
-	{
-		return string.Concat(lines.Select(HostCommands.Run));
-	}
-
-	// The test's own data folder, a fresh engine and the unlocked main menu.
+	// The host started with no load left from an earlier test, the menu unlocked.
 	void Start()
 	{
-		Directory.CreateDirectory(Path.Combine(data, "saves"));
-		Environment.SetEnvironmentVariable("NS_DATA_PATH", data);
-		PlayerLoop.Reset();
 		LoadGameManager.SaveGamePath = string.Empty;
 		LoadGameManager.LevelLoaded = false;
-		HostCommands.Boot();
-		Run("type field tobealone", "call LockScreen.ButtonEnter_Click");
-	}
-
-	string SavePath(string name)
-	{
-		return Path.Combine(data, "saves", name + ".xml");
-	}
-
-	// A save file as the game writes them (encrypted), made the given minutes ago.
-	void Write(string name, string xml, int minutesAgo = 0)
-	{
-		File.WriteAllText(SavePath(name), ProtectionManager.Encrypt(xml));
-		File.SetLastWriteTime(SavePath(name), DateTime.Now.AddMinutes(-minutesAgo));
+		base.Start();
 	}
 
 	XmlDocument Read(string name)
@@ -57,12 +28,6 @@ public class SaveLoadTests : IDisposable
 		var doc = new XmlDocument();
 		doc.LoadXml(ProtectionManager.Decrypt(text));
 		return doc;
-	}
-
-	// The menu's load list (the menu opens locked), then its k-th save.
-	static string LoadFromMenu(int k = 1)
-	{
-		return Run("type field tobealone", "call LockScreen.ButtonEnter_Click", "call MainMenuManager.ButtonLoadGame_Click", "click SaveField(Clone)#" + k, "frames 5");
 	}
 
 	static string PerLevel(string tag, string loc, string inner)
@@ -96,11 +61,6 @@ public class SaveLoadTests : IDisposable
 			"<plant0 name=\"plant_cabbage\" pos=\"72;50;362\" date=\"06/10/2016 10:00:00\" count=\"0\"/>", stats);
 	}
 
-	static T Field<T>(object o, string name)
-	{
-		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-	}
-
 	static Vector3 Player { get { return PlayerStats.Instance.cacheTransform.parent.position; } }
 
 	static List<Item> Lying()
@@ -121,7 +81,7 @@ public class SaveLoadTests : IDisposable
 
 		Run("look weapon_pipe(Clone)", "click ActionButton", "frames 1200", "call GameUIManager.ExitToMenu");
 		Assert.Contains("[Button] SaveField(Clone): " + LocalizationSavesNames.Instance.GetTextFromDict("quicksave"),
-			Run("type field tobealone", "call LockScreen.ButtonEnter_Click", "call MainMenuManager.ButtonLoadGame_Click", "screen"));
+			Unlock() + Run("call MainMenuManager.ButtonLoadGame_Click", "screen"));
 		Run("click SaveField(Clone)", "frames 5");
 
 		Assert.Equal("l2_forest", SceneManager.GetActiveScene().name);
@@ -243,7 +203,7 @@ public class SaveLoadTests : IDisposable
 		Run("call MainMenuManager.ButtonLoadGame_Click", "click SaveField(Clone)#2", "frames 1000");
 		Assert.Equal(0, PlayerStats.Instance.Health);
 		Assert.True(GameUIManager.Instance.DeadScreenVisible);
-		Assert.Contains("[Text] Title: " + UIText.Instance.GetTextFromDict("deadTitle"), Run("screen"));
+		Assert.Contains("[Text] Title: " + Ui("deadTitle"), Run("screen"));
 
 		Run("click BtnDeadScreen", "frames 2");
 		Assert.Equal("l1_vilage", SceneManager.GetActiveScene().name);
@@ -304,9 +264,9 @@ public class SaveLoadTests : IDisposable
 		Write("village", Village());
 		LoadFromMenu();
 		Run("goto ExitToCave");
-		Assert.Contains("[Text] Caption: " + UIText.Instance.GetTextFromDict("notAviableLocation"), Run("screen"));
+		Assert.Contains("[Text] Caption: " + Ui("notAviableLocation"), Run("screen"));
 		Run("click BtnClose", "goto ExitToForest");
-		Assert.Contains("[Text] Caption: " + string.Format(UIText.Instance.GetTextFromDict("jumpToLevelDesc"), UIText.Instance.GetTextFromDict("l2_forest")), Run("screen"));
+		Assert.Contains("[Text] Caption: " + string.Format(Ui("jumpToLevelDesc"), Ui("l2_forest")), Run("screen"));
 
 		Run("click BtnOk", "frames 5");
 		var jump = Read("autosave");

@@ -5,35 +5,8 @@ using UnityEngine.Advertisements;
 using Xunit;
 
 // J34-J38: sound, graphics quality, screenshot, FPS counter, analytics and interstitial ads, through the host's levels.
-public class SoundGraphicsTests : IDisposable
+public class SoundGraphicsTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "ns-test-" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		Advertisement.TestAdReady = false;
-		PlayerLoop.Reset();
-		Screen.SetResolution(1280, 720, true);
-		Directory.Delete(data, true);
-	}
-
-	static string Run(params string[] lines)
-	{
-		string all = "";
-		foreach (string line in lines)
-			all += HostCommands.Run(line);
-		return all;
-	}
-
-	// The host started on the test's own data folder, the menu unlocked.
-	string Start()
-	{
-		Directory.CreateDirectory(data);
-		Environment.SetEnvironmentVariable("NS_DATA_PATH", data);
-		PlayerLoop.Reset();
-		return HostCommands.Boot() + Run("type field tobealone", "call LockScreen.ButtonEnter_Click");
-	}
-
 	// From the menu: a new game in the start level.
 	static string NewGame()
 	{
@@ -43,7 +16,13 @@ public class SoundGraphicsTests : IDisposable
 	// Back to the menu, unlocked.
 	static string ToMenu()
 	{
-		return Run("call GameUIManager.ExitToMenu", "type field tobealone", "call LockScreen.ButtonEnter_Click");
+		return Run("call GameUIManager.ExitToMenu") + Unlock();
+	}
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		Screen.SetResolution(1280, 720, true);
 	}
 
 	[Fact]
