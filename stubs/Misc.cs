@@ -111,7 +111,8 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static readonly System.Random s_Rng = new System.Random();
+		static System.Random s_Rng = new System.Random();
+		public static void InitState(int seed) { s_Rng = new System.Random(seed); }
 		public static float Range(float min, float max) => min + (max - min) * (float)s_Rng.NextDouble();
 		public static int Range(int min, int max) => max <= min ? min : s_Rng.Next(min, max);
 		public static Vector2 insideUnitCircle

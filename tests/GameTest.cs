@@ -31,6 +31,7 @@ public abstract class GameTest : IDisposable
 		Directory.CreateDirectory(Path.Combine(data, "saves"));
 		Environment.SetEnvironmentVariable("NS_DATA_PATH", data);
 		PlayerLoop.Reset();
+		UnityEngine.Random.InitState(1);
 		string log = HostCommands.Boot();
 		return unlock ? log + Unlock() : log;
 	}
