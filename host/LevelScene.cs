@@ -292,12 +292,7 @@ static class LevelScene
 		Set(gui, "fpsCount", fps.C<Text>());
 
 		var minimap = Ui("Minimap", hud, typeof(MinimapCanvas)).C<MinimapCanvas>();
-		var map = Img("Map", minimap.gameObject);
-		((RectTransform)map.transform).sizeDelta = new Vector2(200f, 200f);
-		Set(minimap, "locationMapImage", map);
-		Set(minimap, "minimapTransform", map.transform);
-		Set(minimap, "playerPicTransform", Img("PlayerPic", map.gameObject).transform);
-		Set(minimap, "targetPicTransform", Img("TargetPic", map.gameObject).transform);
+		MapImage(minimap, 200f);
 
 		var hints = Ui("Hint", hud, typeof(CanvasGroup), typeof(GraduallyTextWritten));
 		((RectTransform)hints.transform).sizeDelta = new Vector2(600f, 60f);
@@ -454,12 +449,7 @@ static class LevelScene
 		// The big map.
 		var bigMap = Ui("BigMapPopup", canvas, typeof(BigMapPopup)).Off().C<BigMapPopup>();
 		Set(bigMap, "locationName", Txt("LocationName", bigMap.gameObject));
-		var bigMapImage = Img("Map", bigMap.gameObject);
-		((RectTransform)bigMapImage.transform).sizeDelta = new Vector2(512f, 512f);
-		Set(bigMap, "locationMapImage", bigMapImage);
-		Set(bigMap, "minimapTransform", bigMapImage.transform);
-		Set(bigMap, "playerPicTransform", Img("PlayerPic", bigMapImage.gameObject).transform);
-		Set(bigMap, "targetPicTransform", Img("TargetPic", bigMapImage.gameObject).transform);
+		MapImage(bigMap, 512f);
 		Btn("ButtonClose", bigMap.gameObject, bigMap.ClosePopup, "buttonClose");
 		mapButton.onClick.AddListener(bigMap.OpenPopup);
 
@@ -591,5 +581,16 @@ static class LevelScene
 		Set(gamepad, "bigMapPopup", bigMap);
 		Set(gamepad, "notepadScreen", notepad);
 		Set(gamepad, "inventoryScreen", inv);
+	}
+
+	// The map image with the player's and the target's markers, for MinimapCanvas and BigMapPopup (the same fields).
+	static void MapImage(Component owner, float size)
+	{
+		var map = Img("Map", owner.gameObject);
+		((RectTransform)map.transform).sizeDelta = new Vector2(size, size);
+		Set(owner, "locationMapImage", map);
+		Set(owner, "minimapTransform", map.transform);
+		Set(owner, "playerPicTransform", Img("PlayerPic", map.gameObject).transform);
+		Set(owner, "targetPicTransform", Img("TargetPic", map.gameObject).transform);
 	}
 }
