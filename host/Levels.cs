@@ -201,18 +201,9 @@ static class Levels
 	// cleared in the excluded phases.
 	static void Zone(Level l, string name, int index, float x, float y, float z, float size, int max, string[] npcs, params StoryManager.StoryPhase[] excluded)
 	{
-		var prefabs = new List<NPCController>();
-		foreach (var npc in npcs)
-		{
-			var prefab = Resources.Load<NPCController>("NPC/" + npc);
-			if (prefab != null)
-				prefabs.Add(prefab);
-		}
-		if (prefabs.Count == 0)
-			return;
 		var zone = Obj(name, l.World, typeof(MeshRenderer), typeof(SpawnZone)).At(x, y, z).Scale(size, 1f, size).C<SpawnZone>();
 		zone.UniqueAreaIndex = index;
-		Set(zone, "spawnedNPC", prefabs.ToArray());
+		Set(zone, "spawnedNPC", Array.ConvertAll(npcs, npc => Resources.Load<NPCController>("NPC/" + npc)));
 		Set(zone, "maxNPCSpawned", max);
 		Set(zone, "exclusionPhases", excluded);
 	}

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static float Tan(float f) => (float)Math.Tan(f);
 		public static float Asin(float f) => (float)Math.Asin(f);
 		public static float Acos(float f) => (float)Math.Acos(f);
-		public static float Atan(float f) => (float)Math.Atan(f);
 		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);
 		public static float Min(float a, float b) => a < b ? a : b;
@@ -239,7 +238,6 @@ namespace UnityEngine
 		public static Color red => new Color(1f, 0f, 0f);
 		public static Color green => new Color(0f, 1f, 0f);
 		public static Color white => new Color(1f, 1f, 1f);
-		public static Color black => new Color(0f, 0f, 0f);
 		public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f);
 		public static Color Lerp(Color x, Color y, float t)

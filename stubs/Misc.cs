@@ -20,7 +20,7 @@ namespace UnityEngine
 	}
 
 
-	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
+	public enum SystemLanguage { English = 10, Russian = 30 }
 
 	public static class Application
 	{
@@ -52,7 +52,6 @@ namespace UnityEngine
 		public static void LoadLevel(string name) => SceneManager.LoadScene(name);
 		public static void LoadLevel(int index) => SceneManager.LoadScene(index);
 		public static AsyncOperation LoadLevelAsync(string name) => SceneManager.LoadSceneAsync(name);
-		public static AsyncOperation LoadLevelAsync(int index) => SceneManager.LoadSceneAsync(index);
 	}
 
 	// kept in <persistentDataPath>/PlayerPrefs.xml, read on first use, written on each change and on Save
@@ -104,7 +103,6 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value);
 		public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
 		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 	}

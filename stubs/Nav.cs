@@ -28,7 +28,6 @@ namespace UnityEngine
 		bool m_HasPath;
 		public float speed = 3.5f;
 		public float stoppingDistance;
-		public Vector3 velocity { get; private set; }
 
 		public Vector3 destination { get => m_HasPath ? m_Destination : transform.position; set => SetDestination(value); }
 		public bool SetDestination(Vector3 target)
@@ -47,15 +46,14 @@ namespace UnityEngine
 
 		void Step(float dt)
 		{
-			if (m_Destroyed || !isOnNavMesh || !m_HasPath || dt <= 0f) { velocity = Vector3.zero; return; }
+			if (m_Destroyed || !isOnNavMesh || !m_HasPath || dt <= 0f) return;
 			Transform t = transform;
 			Vector3 to = m_Destination - t.position;
 			float dist = to.magnitude;
-			if (dist <= Mathf.Max(stoppingDistance, 1E-3f)) { velocity = Vector3.zero; return; }
+			if (dist <= Mathf.Max(stoppingDistance, 1E-3f)) return;
 			float stepLen = Mathf.Min(speed * dt, dist - stoppingDistance > 0f ? dist - stoppingDistance : dist);
 			Vector3 step = to / dist * stepLen;
 			t.position += step;
-			velocity = step / dt;
 			Vector3 flat = new Vector3(step.x, 0f, step.z);
 			if (flat.sqrMagnitude > 1E-8f) t.rotation = Quaternion.LookRotation(flat);
 		}

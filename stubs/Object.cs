@@ -30,18 +30,9 @@ namespace UnityEngine
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		// ---- Instantiate ----
-		public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
-		public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, instantiateInWorldSpace, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, false, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, false, position, rotation);
-		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, null);
-		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Clone(original, parent, instantiateInWorldSpace, null, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, false, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, false, position, rotation);
+		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
 
-		static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+		static Object Clone(Object original)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original is GameObject g ? g : (original as Component)?.gameObject;
@@ -57,14 +48,8 @@ namespace UnityEngine
 			GameObject clone = Serialization.CopyHierarchy(src, map);
 			clone.name = src.name + "(Clone)";
 			Serialization.CopyFields(map);
-			Transform t = clone.transform;
-			if (parent != null && !worldStays) t.SetParentRaw(parent);   // keeps the original's local values
-			else
-			{
-				t.position = src.transform.position; t.rotation = src.transform.rotation;
-				if (parent != null) t.Reparent(parent, true);
-			}
-			if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
+			clone.transform.position = src.transform.position;
+			clone.transform.rotation = src.transform.rotation;
 			if (!PlayerLoop.s_Building)
 			{
 				foreach (Object o in map.Values)
@@ -293,26 +278,7 @@ namespace UnityEngine
 			co.Advance();
 			return co;
 		}
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = PlayerLoop.FindMethod(GetType(), methodName);
-			var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-			Coroutine co = StartCoroutine(e);
-			if (co != null) co.m_MethodName = methodName;
-			return co;
-		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in PlayerLoop.s_Coroutines.ToArray())
-				if (co.m_Owner == this && co.m_Root == routine) co.Stop();
-		}
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine co in PlayerLoop.s_Coroutines.ToArray())
-				if (co.m_Owner == this && co.m_MethodName == methodName) co.Stop();
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine co in PlayerLoop.s_Coroutines.ToArray())

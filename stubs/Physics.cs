@@ -116,11 +116,6 @@ namespace UnityEngine
 		internal override Vector3 LocalSize { get { Vector3 s = Vector3.one * radius * 2f; s[direction] = Mathf.Max(height, radius * 2f); return s; } }
 	}
 
-	// no mesh: a unit box
-	public class MeshCollider : Collider
-	{
-	}
-
 	public class CharacterController : Collider
 	{
 		public Vector3 center;
@@ -179,12 +174,8 @@ namespace UnityEngine
 			hitInfo = all.Length > 0 ? all[0] : default;
 			return all.Length > 0;
 		}
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-			RaycastAll(ray, maxDistance, layerMask).Length > 0;
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
 			Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-			Raycast(new Ray(origin, direction), maxDistance, layerMask);
 
 		// how far a body may move by dy (downward moves stop on the first solid collider under its bounds)
 		internal static float Fall(Collider self, float dy, float skin, out bool grounded)

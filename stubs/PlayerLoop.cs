@@ -334,7 +334,6 @@ namespace UnityEngine
 
 	public class YieldInstruction { }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction
 	{
 		internal float m_Seconds;
@@ -367,7 +366,6 @@ namespace UnityEngine
 		internal enum Wait { Update, FixedUpdate, EndOfFrame }
 		internal readonly MonoBehaviour m_Owner;
 		internal readonly IEnumerator m_Root;
-		internal string m_MethodName;
 		internal bool m_Done;
 		readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		Wait m_Wait;
@@ -414,7 +412,6 @@ namespace UnityEngine
 						m_Wait = Wait.EndOfFrame;
 						m_Frame = PlayerLoop.s_InFrame && !PlayerLoop.s_EndOfFrame ? Time.frameCount : next;
 						return;
-					case WaitForFixedUpdate _: m_Wait = Wait.FixedUpdate; m_Frame = PlayerLoop.s_InFrame && !Time.s_InFixed ? Time.frameCount : next; return;
 					case WaitForSeconds w: m_Wait = Wait.Update; m_Frame = next; m_Until = Time.time + w.m_Seconds; return;
 					case Coroutine c: m_Wait = Wait.Update; m_Frame = next; m_On = c; return;
 					case AsyncOperation op: m_Wait = Wait.Update; m_Frame = next; m_On = op; return;
@@ -441,6 +438,5 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName) => PlayerLoop.RequestLoad(PlayerLoop.SceneIndex(sceneName), sceneName);
 		public static void LoadScene(int sceneBuildIndex) => PlayerLoop.RequestLoad(sceneBuildIndex, sceneBuildIndex.ToString());
 		public static AsyncOperation LoadSceneAsync(string sceneName) => PlayerLoop.RequestLoad(PlayerLoop.SceneIndex(sceneName), sceneName);
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => PlayerLoop.RequestLoad(sceneBuildIndex, sceneBuildIndex.ToString());
 	}
 }

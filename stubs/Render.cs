@@ -54,15 +54,6 @@ namespace UnityEngine
 
 		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
 
-		// Reads from the screen, which nothing draws on here: the read area becomes opaque black.
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
-			for (int y = 0; y < (int)source.height; y++)
-				for (int x = 0; x < (int)source.width; x++)
-					if (destX + x < width && destY + y < height)
-						pixels[(destY + y) * width + destX + x] = Color.black;
-		}
-
 		// Compression changes only the GPU format; the pixels are kept.
 		public void Compress(bool highQuality) { }
 

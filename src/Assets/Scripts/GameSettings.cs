@@ -17,25 +17,25 @@ public static class GameSettings
 
 	public static TypeQualityLevel QualityLevel
 	{
-		get { return (TypeQualityLevel)GetInt("qualityLevel", (int)TypeQualityLevel.High); }
+		get { return (TypeQualityLevel)PlayerPrefs.GetInt("qualityLevel", (int)TypeQualityLevel.High); }
 		set { PlayerPrefs.SetInt("qualityLevel", (int)value); }
 	}
 
 	public static TypeMovementControll MovementControl
 	{
-		get { return (TypeMovementControll)GetInt("movementControl", (int)TypeMovementControll.Joystick); }
+		get { return (TypeMovementControll)PlayerPrefs.GetInt("movementControl", (int)TypeMovementControll.Joystick); }
 		set { PlayerPrefs.SetInt("movementControl", (int)value); }
 	}
 
 	public static TypeRotationControll RotationControll
 	{
-		get { return (TypeRotationControll)GetInt("rotationControl", (int)TypeRotationControll.Touchpad); }
+		get { return (TypeRotationControll)PlayerPrefs.GetInt("rotationControl", (int)TypeRotationControll.Touchpad); }
 		set { PlayerPrefs.SetInt("rotationControl", (int)value); }
 	}
 
 	public static TypeSensetivityMovementAndRotation SensetivityMovementAndRotation
 	{
-		get { return (TypeSensetivityMovementAndRotation)GetInt("sensetivity", (int)TypeSensetivityMovementAndRotation.Middle); }
+		get { return (TypeSensetivityMovementAndRotation)PlayerPrefs.GetInt("sensetivity", (int)TypeSensetivityMovementAndRotation.Middle); }
 		set { PlayerPrefs.SetInt("sensetivity", (int)value); }
 	}
 
@@ -55,19 +55,19 @@ public static class GameSettings
 
 	public static bool MusicEnabled
 	{
-		get { return GetInt("musicEnabled", 1) == 1; }
+		get { return PlayerPrefs.GetInt("musicEnabled", 1) == 1; }
 		set { PlayerPrefs.SetInt("musicEnabled", value ? 1 : 0); }
 	}
 
 	public static bool GamepadHelpWasViewed
 	{
-		get { return GetInt("gamepadHelpWasViewed", 0) == 1; }
+		get { return PlayerPrefs.GetInt("gamepadHelpWasViewed", 0) == 1; }
 		set { PlayerPrefs.SetInt("gamepadHelpWasViewed", value ? 1 : 0); }
 	}
 
 	public static SystemLanguage CurrentLanguage
 	{
-		get { return AviableLanguages[Mathf.Clamp(GetInt("language", 0), 0, AviableLanguages.Length - 1)]; }
+		get { return AviableLanguages[Mathf.Clamp(PlayerPrefs.GetInt("language", 0), 0, AviableLanguages.Length - 1)]; }
 		set
 		{
 			PlayerPrefs.SetInt("language", System.Array.IndexOf(AviableLanguages, value));
@@ -84,10 +84,5 @@ public static class GameSettings
 	public static string LanguagePrefix
 	{
 		get { return CurrentLanguage == SystemLanguage.Russian ? "ru" : "en"; }
-	}
-
-	private static int GetInt(string key, int defaultValue)
-	{
-		return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetInt(key) : defaultValue;
 	}
 }

@@ -3,66 +3,58 @@ using UnityEngine;
 /// <summary>
 /// Положение игрока и цели на карте текущей локации (0..1 по ширине и высоте карты)
 /// </summary>
-public class MinimapManager : MyBehaviour
-{
-	public static MinimapManager Instance { get; private set; }
+public class MinimapManager : MyBehaviour {
 
-	[SerializeField]
-	private Sprite mapSprite;
-	// Мировые координаты (x, z) левого нижнего и правого верхнего углов карты
-	[SerializeField]
-	private Vector2 leftBottomCorner;
-	[SerializeField]
-	private Vector2 rightTopCorner;
+    public static MinimapManager Instance { get; private set; }
 
-	private Vector3? target;
+    [SerializeField]
+    private Sprite mapSprite;
+    // Мировые координаты (x, z) левого нижнего и правого верхнего углов карты
+    [SerializeField]
+    private Vector2 leftBottomCorner;
+    [SerializeField]
+    private Vector2 rightTopCorner;
 
-	void Awake()
-	{
-		Instance = this;
-	}
+    private Vector3? target;
 
-	public Sprite CurrentMapSprite
-	{
-		get { return mapSprite; }
-	}
+    void Awake() {
+        Instance = this;
+    }
 
-	/// <summary>
-	/// Новая цель на карте. null - убрать цель
-	/// </summary>
-	public void SetNewTarget(Vector3? worldPosition)
-	{
-		target = worldPosition;
-	}
+    public Sprite CurrentMapSprite {
+        get { return mapSprite; }
+    }
 
-	public Vector2? TargetPosition
-	{
-		get
-		{
-			if (target == null)
-				return null;
-			return WorldToMap(target.Value);
-		}
-	}
+    /// <summary>
+    /// Новая цель на карте. null - убрать цель
+    /// </summary>
+    public void SetNewTarget(Vector3? worldPosition) {
+        target = worldPosition;
+    }
 
-	public Vector2? GetPlayerPosition()
-	{
-		if (PlayerStats.Instance == null)
-			return null;
-		return WorldToMap(PlayerStats.Instance.cacheTransform.parent.position);
-	}
+    public Vector2? TargetPosition {
+        get {
+            if (target == null)
+                return null;
+            return WorldToMap(target.Value);
+        }
+    }
 
-	/// <summary>
-	/// Угол иконки игрока на карте (против часовой стрелки от оси x)
-	/// </summary>
-	public float GetPlayerRotation()
-	{
-		return -PlayerStats.Instance.cacheTransform.parent.rotation.eulerAngles.y;
-	}
+    public Vector2? GetPlayerPosition() {
+        if (PlayerStats.Instance == null)
+            return null;
+        return WorldToMap(PlayerStats.Instance.cacheTransform.parent.position);
+    }
 
-	private Vector2 WorldToMap(Vector3 position)
-	{
-		return new Vector2(Mathf.InverseLerp(leftBottomCorner.x, rightTopCorner.x, position.x),
-			Mathf.InverseLerp(leftBottomCorner.y, rightTopCorner.y, position.z));
-	}
+    /// <summary>
+    /// Угол иконки игрока на карте (против часовой стрелки от оси x)
+    /// </summary>
+    public float GetPlayerRotation() {
+        return -PlayerStats.Instance.cacheTransform.parent.rotation.eulerAngles.y;
+    }
+
+    private Vector2 WorldToMap(Vector3 position) {
+        return new Vector2(Mathf.InverseLerp(leftBottomCorner.x, rightTopCorner.x, position.x),
+            Mathf.InverseLerp(leftBottomCorner.y, rightTopCorner.y, position.z));
+    }
 }

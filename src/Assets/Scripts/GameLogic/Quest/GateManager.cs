@@ -3,20 +3,17 @@ using UnityEngine;
 /// <summary>
 /// Ворота лагеря
 /// </summary>
-public class GateManager : MyBehaviour
-{
+public class GateManager : MyBehaviour {
 	public static GateManager Instance { get; private set; }
 
 	[SerializeField]
 	private GameObject gate;
 
-	void Awake()
-	{
+	void Awake() {
 		Instance = this;
 	}
 
-	public void OpenGate()
-	{
+	public void OpenGate() {
 		gate.SetActive(false);
 	}
 }
