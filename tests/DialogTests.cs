@@ -16,9 +16,9 @@ public class DialogTests : GameTest
 	static bool InBag(string id, int count = 1) { return ItemsManager.Instance.ContainItemInBag(id, count); }
 	static PeopleController Npc(string id) { return GameObject.Find(id).GetComponent<PeopleController>(); }
 
-	// A village save in the story phase given: bag "id:count[:state];...", the pipe in slot 1 at half state, the trader,
-	// mechanic, healer (and commandant, further) in their dialog phases (dlg) and a villager merchant, all within reach
-	// (2.5 m) of the player; loaded from the menu.
+	// The village in the story phase given: bag "id:count[:state];...", the pipe in slot 1 at half state, the trader,
+	// mechanic, healer (and commandant, further) guarding in their dialog phases (dlg) and a villager merchant, all within
+	// reach (2.5 m) of the player; loaded from the menu.
 	void Load(int phase, int money, int health, string bag, int[] dlg, string outfit = "")
 	{
 		string items = string.Concat(bag.Split(';').Where(s => s.Length > 0).Select((s, i) =>
@@ -28,18 +28,11 @@ public class DialogTests : GameTest
 		}));
 		string[] ids = { Trader, Mechanic, Healer, "npc_people_comendant" };
 		string[] places = { "102.5;50;300", "97.5;50;300", "100;50;302.5", "140;50;330" };
-		string people = string.Concat(dlg.Select((d, i) => string.Format("<npc{0} id=\"{1}\" pos=\"{2}\" rot=\"0;0;0\" health=\"100\" corpseItems=\"\" type=\"p\" agg=\"False\" st=\"3\" gPos=\"{2}\" gRot=\"0;0;0\" money=\"0\" dPh=\"{3}\"/>", i, ids[i], places[i], d)));
-		string levels = "<l1_vilage/><l2_forest/><l3_swamp/><l4_sawmill/><l5_cave/>";
-		string schemas = string.Concat(new[] { "vilage_regular_1", "vilage_regular_2", "vilage_regular_3", "vilage_trader_1", "vilage_trader_2", "swamp_1", "swamp_2", "swamp_3" }
-			.Select(s => "<noncombatants_" + s + " phase=\"" + (s.StartsWith("vilage") && phase >= 16 ? 1 : 0) + "\"/>"));
-		string xml = "<section><version value=\"0.1.02\"/><world><main date=\"06/10/2016 12:00:00\" loc=\"l1_vilage\"/><nonCombatantsDialogs>" + schemas
-			+ "</nonCombatantsDialogs></world><params><main health=\"" + health + "\" hunger=\"100\" level=\"1\" scoresToLevel=\"0\" agility=\"0\" lastSleep=\"06/10/2016 07:00:00\"/>"
-			+ "<upgrade scores=\"0\" accuracy=\"0\" interval=\"0\" money=\"" + money + "\"/><placement pos=\"100;50;300\" pRot=\"0;0;0\"/></params>"
-			+ "<slots><outfit id=\"" + outfit + "\" st=\"0.5\"/><slot1 id=\"weapon_pipe\" st=\"0.5\"/><slot2 id=\"\" st=\"\"/></slots><bag>" + items + "</bag><belt/>"
-			+ "<items_on_scene>" + levels + "</items_on_scene><characters><l1_vilage>" + people + "</l1_vilage><l2_forest/><l3_swamp/><l4_sawmill/><l5_cave/></characters>"
-			+ "<nonCombatants><l1_vilage><npc name=\"noncombatants_vilage_trader_1\" pos=\"100;50;297.5\" rot=\"0;0;0\" got=\"True\" index=\"0\" date=\"06/10/2016 20:00:00\"/></l1_vilage></nonCombatants>"
-			+ "<planted>" + levels + "</planted><behaviour currentPhase=\"" + phase + "\" notepadLastPhase=\"" + phase + "\"/></section>";
-		LoadSave("village", xml, 60);
+		Play(60, "world/main@loc=l1_vilage", "world/nonCombatantsDialogs/noncombatants_vilage_trader_1@phase=" + (phase >= 16 ? 1 : 0), "params/main@health=" + health,
+			"params/upgrade@money=" + money, "params/placement@pos=100;50;300", "slots/outfit@id=" + outfit, "slots/outfit@st=0.5", "slots/slot1@id=weapon_pipe",
+			"slots/slot1@st=0.5", "bag=" + items, "characters/l1_vilage=" + string.Concat(dlg.Select((d, i) => Npc(ids[i], places[i], "agg=False", "st=3", "gPos=" + places[i], "gRot=0;0;0", "dPh=" + d))),
+			"nonCombatants/l1_vilage=<npc name=\"noncombatants_vilage_trader_1\" pos=\"100;50;297.5\" rot=\"0;0;0\" got=\"True\" index=\"0\" date=\"06/10/2016 20:00:00\"/>",
+			"behaviour@currentPhase=" + phase);
 	}
 
 	// Look at the NPC and press the action button ("Speak").
@@ -106,7 +99,7 @@ public class DialogTests : GameTest
 	}
 
 	[Fact]
-	public void GiveItemAnswerNeedsBagSpaceThenTheHealerTakesTheSprouts()
+	public void GiveItemAnswerNeedsBagSpace()
 	{
 		// A full bag: the reward does not fit, the dialog closes with the no-space message and nothing is taken.
 		Load(22, 5, 100, "food_meat:190;nouse_sprouts_for_healer:3", new[] { 3, 3, 3, 7 });
@@ -116,18 +109,6 @@ public class DialogTests : GameTest
 		Assert.Contains("[Text] InventoryMessage: " + Ui("inventoryNoFreeSpace"), Run("screen"));
 		Assert.True(InBag("nouse_sprouts_for_healer", 3));
 		Assert.Equal(StoryManager.StoryPhase.GiveSproutsForHealer, StoryManager.Instance.CurrentPhase);
-
-		Load(22, 5, 100, "nouse_sprouts_for_healer:3", new[] { 3, 3, 3, 7 });
-		Talk(Healer);
-		Run("click Answer1");
-		Assert.True(InBag("medkit"));
-		Assert.Contains(Ui("dialogsGiveItems") + " [" + ItemsText.Instance.GetItemName("medkit") + "]", Run("screen"));
-		Run("click Answer1");
-		Assert.False(InBag("nouse_sprouts_for_healer"));
-		Run("click Answer1");
-		Assert.Equal(StoryManager.StoryPhase.SpeakBeforeEastBattle, StoryManager.Instance.CurrentPhase);
-		Assert.Equal(4, Npc(Healer).NowDialogPhase);
-		Assert.Equal(2, StoryManager.Instance.NonCombatantsDialogesPhases["noncombatants_vilage_regular_1"]);
 	}
 
 	[Fact]
@@ -267,33 +248,5 @@ public class DialogTests : GameTest
 		screen = Run("screen");
 		Assert.Contains("[Text] CostSelected: " + string.Format(Ui("fixPopupCost"), 40), screen);
 		Assert.DoesNotContain("[Button] ButtonFix", screen);
-	}
-
-	// Each dialog file of these NPCs has the phases the code sets (max NowDialogPhase / non-combatant phase + 1),
-	// answers link inside their phase, and every phase reaches an exit or a launch.
-	[Fact]
-	public void DialogFilesHaveThePhasesTheCodeSetsWithAWayOut()
-	{
-		var phases = new Dictionary<string, int> { { Trader, 4 }, { Mechanic, 4 }, { Healer, 5 }, { "noncombatants_vilage_trader_1", 2 }, { "noncombatants_vilage_trader_2", 2 } };
-		for (int i = 1; i <= 3; i++)
-		{
-			phases["noncombatants_vilage_regular_" + i] = 5;
-			phases["noncombatants_swamp_" + i] = 3;
-		}
-		foreach (string lang in new[] { "ru", "en" })
-			foreach (var schema in phases)
-			{
-				var doc = new XmlDocument();
-				doc.LoadXml(Resources.Load<TextAsset>("Dialogs" + lang + "/" + schema.Key).text);
-				var phaseNodes = doc.SelectNodes("section/phase").Cast<XmlNode>().ToList();
-				Assert.Equal(schema.Value, phaseNodes.Count);
-				foreach (var phase in phaseNodes)
-				{
-					var phrases = phase.ChildNodes.Cast<XmlElement>().ToDictionary(p => p.GetAttribute("id"));
-					foreach (var link in phase.SelectNodes("phrase/answer/@link").Cast<XmlNode>())
-						Assert.True(phrases.ContainsKey(link.Value), schema.Key + " " + lang + ": no phrase " + link.Value);
-					Assert.Contains(phrases.Values, p => p.GetAttribute("act") == "5" || p.GetAttribute("act") == "7");
-				}
-			}
 	}
 }

@@ -31,6 +31,8 @@ public abstract class GameTest : IDisposable
 		Directory.CreateDirectory(Path.Combine(data, "saves"));
 		Environment.SetEnvironmentVariable("NS_DATA_PATH", data);
 		PlayerLoop.Reset();
+		LoadGameManager.SaveGamePath = string.Empty;   // no load left from an earlier test
+		LoadGameManager.LevelLoaded = false;
 		UnityEngine.Random.InitState(1);
 		string log = HostCommands.Boot();
 		return unlock ? log + Unlock() : log;
@@ -51,12 +53,11 @@ public abstract class GameTest : IDisposable
 		return Path.Combine(data, "saves", name + ".xml");
 	}
 
-	// A save file as the game writes them (encrypted), made the given minutes ago; returns its path.
-	protected string Write(string name, string xml, int minutesAgo = 0)
+	// A save file as the game writes them (encrypted), made the given minutes ago.
+	protected void Write(string name, string xml, int minutesAgo = 0)
 	{
 		File.WriteAllText(SavePath(name), ProtectionManager.Encrypt(xml));
 		File.SetLastWriteTime(SavePath(name), DateTime.Now.AddMinutes(-minutesAgo));
-		return SavePath(name);
 	}
 
 	// The start file changed by the edits, in order (paths below /section): "path@attribute=value", "path=inner XML",
@@ -79,15 +80,22 @@ public abstract class GameTest : IDisposable
 		return doc;
 	}
 
-	// The xml saved as saves/<name>.xml on a fresh host, loaded from the menu (by its path, or from its list), then the frames.
-	protected void LoadSave(string name, string xml, int frames, bool fromList = false)
+	// The start file changed by the edits, saved as saves/test.xml on a fresh host and loaded from the menu's list; then the frames.
+	protected void Play(int frames, params string[] edits)
 	{
 		Start(false);
-		string path = Write(name, xml);
-		if (fromList)
-			LoadFromMenu(1, frames);
-		else
-			Run("type field tobealone", "call LockScreen.ButtonEnter_Click", "call MainMenuManager.LoadGame " + path, "frames " + frames);
+		Write("test", StartFile(edits).OuterXml);
+		LoadFromMenu(1, frames);
+	}
+
+	// An NPC as a save holds it, at the position: alive, aggressive, idle, dialog phase 0; "attribute=value" pairs change it.
+	protected static string Npc(string id, string pos, params string[] attributes)
+	{
+		var npc = new XmlDocument().CreateElement("npc");
+		foreach (string a in new[] { "id=" + id, "pos=" + pos, "rot=0;0;0", "health=100", "corpseItems=", "type=" + (id.StartsWith("npc_people") ? "p" : "m"),
+			"agg=True", "st=0", "money=0", "dPh=0" }.Concat(attributes))
+			npc.SetAttribute(a.Remove(a.IndexOf('=')), a.Substring(a.IndexOf('=') + 1));
+		return npc.OuterXml;
 	}
 
 	// The menu's load list (the menu opens locked), then its k-th save and the frames.

@@ -16,12 +16,11 @@ public class ItemsTests : GameTest
 	// bolts and a crossbow in the bag, a dead bandit with loot 2 m east of the player, and the given plants.
 	void Village(string planted = "")
 	{
-		LoadSave("village", StartFile("world/main@loc=l1_vilage", "world/main@date=06/07/2016 12:00:00", "params/placement@pos=70;50;356",
+		Play(120, "world/main@loc=l1_vilage", "world/main@date=06/07/2016 12:00:00", "params/placement@pos=70;50;356",
 			"bag=<item0 id=\"nouse_sprouts_food_start_game\" st=\"1\" c=\"3\"/><item1 id=\"bangage\" st=\"1\" c=\"1\"/>"
 			+ "<item2 id=\"outfit_jacket\" st=\"0.8\" c=\"1\"/><item3 id=\"ammo_bolt\" st=\"1\" c=\"2\"/><item4 id=\"weapon_crossbow\" st=\"1\" c=\"1\"/>",
-			"characters/l1_vilage+=<npc1 id=\"npc_people_enemy_forest_1\" pos=\"72;50;356\" rot=\"0;0;0\" health=\"0\" "
-			+ "corpseItems=\"food_meat:1;ammo_bolt:1;weapon_axe:0.5\" type=\"p\" agg=\"True\" st=\"0\" money=\"0\" dPh=\"0\" timeDead=\"06/07/2016 11:55:00\"/>",
-			"planted/l1_vilage=" + planted, "behaviour@currentPhase=" + (int)StoryManager.StoryPhase.Planting).OuterXml, 120, true);
+			"characters/l1_vilage+=" + Npc("npc_people_enemy_forest_1", "72;50;356", "health=0", "corpseItems=food_meat:1;ammo_bolt:1;weapon_axe:0.5", "timeDead=06/07/2016 11:55:00"),
+			"planted/l1_vilage=" + planted, "behaviour@currentPhase=" + (int)StoryManager.StoryPhase.Planting);
 	}
 
 	static InventoryContent Inv { get { return ItemsManager.Instance.ItemsInInventory; } }

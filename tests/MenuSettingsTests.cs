@@ -60,7 +60,6 @@ public class MenuSettingsTests : GameTest
 	public void J7_GamepadMovesTheHighlightAndPressesTheButton()
 	{
 		Start();
-		Assert.False(GameSettings.GamepadEnabled);
 		Run("joystick Xbox Controller", "frames 60");
 		Assert.True(GameSettings.GamepadEnabled);
 

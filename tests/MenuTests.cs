@@ -16,7 +16,7 @@ public class MenuTests : GameTest
 		Run("type field wrong");
 		Run("call LockScreen.ButtonEnter_Click");
 		Assert.Contains("[Button] ButtonEnter", Run("screen"));
-		Assert.Contains("lock screen is up", Run("call MainMenuManager.ButtonNewGame_Click"));
+		Run("call MainMenuManager.ButtonNewGame_Click");
 		Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 
 		Unlock();

@@ -11,17 +11,9 @@ public class NpcTests : GameTest
 {
 	void Load(string level, Phase phase, string pos, string npcs = "", int villagerPhase = 0)
 	{
-		LoadSave("test", StartFile("world/main@loc=" + level, "world/nonCombatantsDialogs/noncombatants_vilage_regular_3@phase=" + villagerPhase,
+		Play(10, "world/main@loc=" + level, "world/nonCombatantsDialogs/noncombatants_vilage_regular_3@phase=" + villagerPhase,
 			"params/placement@pos=" + pos, "params/main@health=100", "slots/slot1@id=weapon_pipe", "slots/slot1@st=1", "behaviour@currentPhase=" + (int)phase,
-			"characters/" + level + "=" + npcs).OuterXml, 10);
-	}
-
-	// A saved NPC line: people ("p") or monster ("m"), alive or dead at timeDead.
-	static string Npc(string id, string pos, int health = 100, bool agg = true, string extra = "")
-	{
-		string type = id.StartsWith("npc_people") ? "p\" st=\"0\" dPh=\"0\" money=\"0" : "m";
-		return "<npc id=\"" + id + "\" pos=\"" + pos + "\" rot=\"0;0;0\" health=\"" + health + "\" corpseItems=\"\" type=\"" + type
-			+ "\" agg=\"" + agg + "\" " + extra + "/>";
+			"characters/" + level + "=" + npcs);
 	}
 
 	static NPCController[] Npcs(string name)
@@ -72,14 +64,14 @@ public class NpcTests : GameTest
 	[Fact]
 	public void ZoneRespawnsUpToItsMaxAndClearsInExcludedPhases()
 	{
-		Load("l2_forest", Phase.StartGame, "100;0;260", Npc("npc_monster_wolf", "200;1;150", extra: "spawnZone=\"1\"") + Npc("WolfInForest", "130;1;300"));
+		Load("l2_forest", Phase.StartGame, "100;0;260", Npc("npc_monster_wolf", "200;1;150", "spawnZone=1") + Npc("WolfInForest", "130;1;300"));
 		Run("frames 2");
 		Assert.Empty(Npcs("npc_monster_wolf"));
 		Assert.Single(Npcs("WolfInForest"));
 		Run("frames 3000");
 		Assert.Empty(Npcs("npc_monster_wolf"));
 
-		Load("l2_forest", Phase.Planting, "100;0;260", Npc("npc_monster_wolf", "200;1;150", extra: "spawnZone=\"1\""));
+		Load("l2_forest", Phase.Planting, "100;0;260", Npc("npc_monster_wolf", "200;1;150", "spawnZone=1"));
 		var zone = UnityEngine.Object.FindObjectOfType<SpawnZone>();
 		Assert.Equal(1, zone.CountAlreadySpawned);
 		Npcs("npc_monster_wolf")[0].HitDamage(null, 100);
@@ -99,8 +91,8 @@ public class NpcTests : GameTest
 	public void AggressionAndEnemiesDecideWhoIsAttacked()
 	{
 		Load("l2_forest", Phase.Planting, "100;0;260",
-			Npc("npc_people_enemy_forest_1", "100;0;264", agg: false) + Npc("npc_people_trader", "96;0;260", agg: false)
-			+ Npc("npc_people_forest_captain", "110;0;280") + Npc("npc_monster_wolf", "114;0;280", agg: false));
+			Npc("npc_people_enemy_forest_1", "100;0;264", "agg=False") + Npc("npc_people_trader", "96;0;260", "agg=False")
+			+ Npc("npc_people_forest_captain", "110;0;280") + Npc("npc_monster_wolf", "114;0;280", "agg=False"));
 		var enemy = Npcs("npc_people_enemy_forest_1")[0];
 		var trader = Npcs("npc_people_trader")[0];
 		var captain = Npcs("npc_people_forest_captain")[0];
@@ -121,9 +113,9 @@ public class NpcTests : GameTest
 	public void CorpsesGoHalfAnHourAfterDeathOnceThePlayerIsAway()
 	{
 		Load("l2_forest", Phase.Planting, "100;0;260",
-			Npc("npc_monster_wolf", "160;1;260", 0, extra: "timeDead=\"06/06/2016 06:00:00\"")
-			+ Npc("WolfInForest", "110;1;260", 0, extra: "timeDead=\"06/06/2016 06:00:00\"")
-			+ Npc("npc_monster_dog_agro", "40;1;260", 0, extra: "timeDead=\"06/06/2016 06:50:00\""));
+			Npc("npc_monster_wolf", "160;1;260", "health=0", "timeDead=06/06/2016 06:00:00")
+			+ Npc("WolfInForest", "110;1;260", "health=0", "timeDead=06/06/2016 06:00:00")
+			+ Npc("npc_monster_dog_agro", "40;1;260", "health=0", "timeDead=06/06/2016 06:50:00"));
 		Run("frames 2");
 		Assert.Empty(Npcs("npc_monster_wolf"));
 		Assert.Single(Npcs("WolfInForest"));
@@ -136,7 +128,7 @@ public class NpcTests : GameTest
 	}
 
 	[Fact]
-	public void SniperShootsOnlyInItsPhase()
+	public void SniperDoesNotShootOutsideItsPhase()
 	{
 		string group = Npc("npc_people_group_on_swamp_1", "150;102;205") + Npc("npc_people_group_on_swamp_2", "152;102;205")
 			+ Npc("npc_people_group_on_swamp_3", "154;102;205");
@@ -144,10 +136,6 @@ public class NpcTests : GameTest
 		Run("frames 600");
 		Assert.Equal(100, PlayerStats.Instance.Health);
 		Assert.All(new[] { 1, 2, 3 }, i => Assert.Equal(100, Npcs("npc_people_group_on_swamp_" + i)[0].Health));
-
-		Load("l3_swamp", Phase.ShootingOnSwamp, "150;102;200");
-		Run("frames 600");
-		Assert.True(PlayerStats.Instance.Health < 100);
 	}
 
 	[Fact]

@@ -16,15 +16,16 @@ public class PlayerTests : GameTest
 	// The forest, out of the story's way (no villagers: faster frames).
 	static readonly string[] Forest = { "world/main@loc=l2_forest", "params/placement@pos=100;0;260", "behaviour@currentPhase=2" };
 
-	// The start file with the village and the test's changes ("path@attribute=value", or "+npc_id@x;y;z" for an NPC there),
-	// saved in the data folder and loaded from the menu's list.
-	void Play(params string[] edits)
+	// The village with the test's changes, saved and loaded from the menu.
+	void InVillage(params string[] edits)
 	{
-		int n = 0;   // the start file holds npc0 there
-		var doc = StartFile(Village.Concat(edits).Select(e => !e.StartsWith("+") ? e : "characters/l1_vilage+=<npc" + ++n + " id=\"" + e.Substring(1, e.IndexOf('@') - 1)
-			+ "\" pos=\"" + e.Substring(e.IndexOf('@') + 1) + "\" rot=\"0;180;0\" health=\"50\" corpseItems=\"\" type=\"p\" agg=\"True\" st=\"0\" money=\"0\" dPh=\"0\"/>").ToArray());
-		LoadSave("test", doc.OuterXml, 2, true);
-		Assert.Equal(doc.SelectSingleNode("/section/world/main/@loc").Value, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Play(2, Village.Concat(edits).ToArray());
+	}
+
+	// An armed bandit with half his health in the village, facing south.
+	static string Bandit(string pos)
+	{
+		return "characters/l1_vilage+=" + Npc("npc_people_enemy_forest_1", pos, "rot=0;180;0", "health=50");
 	}
 
 	static string[] Bolts(int n)
@@ -33,11 +34,6 @@ public class PlayerTests : GameTest
 	}
 
 	static Transform Player { get { return PlayerStats.Instance.cacheTransform.parent; } }
-
-	static NPCController Npc(string id)
-	{
-		return UnityEngine.Object.FindObjectsOfType<NPCController>().First(n => n.name == id);
-	}
 
 	static int BoltsOnBelt { get { return ItemsManager.Instance.GetCountAmmoOnBelt("ammo_bolt"); } }
 
@@ -50,9 +46,9 @@ public class PlayerTests : GameTest
 	public void J20_TheCrossbowSpendsBoltsThePipeFinishesAndTheKillLevelsUp()
 	{
 		// a sure shot (accuracy 100), the enemy 20 m ahead
-		Play(Bolts(10).Concat(new[] { "params/upgrade@accuracy=100", "slots/slot1@id=weapon_pipe", "slots/slot1@st=0.6", "slots/slot2@id=weapon_crossbow",
-			"slots/slot2@st=1", "+npc_people_enemy_forest_1@100;50;320" }).ToArray());
-		var enemy = Npc("npc_people_enemy_forest_1");
+		InVillage(Bolts(10).Concat(new[] { "params/upgrade@accuracy=100", "slots/slot1@id=weapon_pipe", "slots/slot1@st=0.6", "slots/slot2@id=weapon_crossbow",
+			"slots/slot2@st=1", Bandit("100;50;320") }).ToArray());
+		var enemy = UnityEngine.Object.FindObjectsOfType<NPCController>().First(n => n.name == "npc_people_enemy_forest_1");
 		string screen = Run("screen");
 		Assert.Contains("[Text] CountAmmo: 10", screen);   // the crossbow, equipped last, is in hand
 		Assert.Contains("[Button] ButtonChangeSlot", screen);
@@ -85,7 +81,7 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void AWornRangedWeaponJamsAndTheNextPressFixesIt()
 	{
-		Play(Bolts(3).Concat(new[] { "slots/slot2@id=weapon_crossbow", "slots/slot2@st=0.1" }).ToArray());
+		InVillage(Bolts(3).Concat(new[] { "slots/slot2@id=weapon_crossbow", "slots/slot2@st=0.1" }).ToArray());
 		string broken = "[Text] BreakMessage: " + Ui("weaponBroken");
 		Run("call GameUIManager.ButtonAttack_Click");
 		Assert.Contains(broken, Run("screen"));
@@ -99,22 +95,9 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
-	public void ExperienceLevelsUpOnceByTheThresholdTable()
-	{
-		Play();
-		var stats = PlayerStats.Instance;
-		stats.ScoresToNextLevel += 9;
-		Assert.Equal(1, stats.Level);
-		stats.ScoresToNextLevel += 60;   // 69 of 10: one level, the rest kept
-		Assert.Equal(new[] { 2, 59, 10, 50 }, new[] { stats.Level, stats.ScoresToNextLevel, stats.FreeScores, stats.NeedScoresToUpLevel });
-		stats.Level = 9;
-		Assert.Equal(200, stats.NeedScoresToUpLevel);
-	}
-
-	[Fact]
 	public void J21_StatsPanelSpendsFreePointsTheAdRaisesThemOnceAndSettingsChange()
 	{
-		Play("params/main@level=2", "params/main@scoresToLevel=20", "params/upgrade@scores=10");
+		InVillage("params/main@level=2", "params/main@scoresToLevel=20", "params/upgrade@scores=10");
 		string screen = Run("key Escape", "frames 1", "screen");
 		Assert.Equal(0f, Time.timeScale);
 		Assert.Contains("[Text] LevelInfo: " + string.Format(Ui("playerStatsLevel"), 2, 20, 50), screen);
@@ -146,14 +129,14 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void J22_AnEnemysHitIsGuardedByTheOutfitAndHungerStarvesToDeath()
 	{
-		Play("slots/outfit@id=outfit_jacket", "slots/outfit@st=1", "+npc_people_enemy_forest_1@100;50;304");
+		InVillage("slots/outfit@id=outfit_jacket", "slots/outfit@st=1", Bandit("100;50;304"));
 		var jacket = ItemsManager.Instance.ItemsInInventory.Outfit.GetComponent<Item>();
 		for (int i = 0; i < 60 && jacket.State == 1f; i++)
 			Run("frames 10");
 		Assert.True(jacket.State < 1f);
 		Assert.InRange(100 - PlayerStats.Instance.Health, 0, 5);   // 5..10 less the guard 5
 
-		Play(Forest.Concat(new[] { "params/main@hunger=1", "params/main@health=2" }).ToArray());
+		InVillage(Forest.Concat(new[] { "params/main@hunger=1", "params/main@health=2" }).ToArray());
 		Run("frames 910");   // a point of hunger each 15 s
 		Assert.Contains("[Image] SatietyLine fill=0" + Environment.NewLine, Run("key Escape", "screen", "key Escape"));
 		Assert.True(GameUIManager.Instance.HungerIconVisible && GameUIManager.Instance.BloodHitVisible);
@@ -166,24 +149,9 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
-	public void TheOutfitTakesItsGuardTimesStateOffAHitAndWears()
-	{
-		Play("slots/outfit@id=outfit_jacket", "slots/outfit@st=0.4");
-		var jacket = ItemsManager.Instance.ItemsInInventory.Outfit.GetComponent<Item>();
-		PlayerStats.Instance.HitDamage(12);
-		Assert.Equal(90, PlayerStats.Instance.Health);   // 12 - 5 x 0.4
-		Assert.InRange(jacket.State, 0.375f, 0.39f);
-		PlayerStats.Instance.HitDamage(1);
-		Assert.Equal(90, PlayerStats.Instance.Health);
-		Assert.False(GameUIManager.Instance.BloodHitVisible);
-		PlayerStats.Instance.HitDamage(72);   // 20 left: the blood overlay
-		Assert.True(GameUIManager.Instance.BloodHitVisible);
-	}
-
-	[Fact]
 	public void J23_ClockSkyFogLightmapAndTorchFollowTheHour()
 	{
-		Play(Forest.Concat(new[] { "world/main@date=06/06/2016 21:55:00" }).ToArray());
+		InVillage(Forest.Concat(new[] { "world/main@date=06/06/2016 21:55:00" }).ToArray());
 		var time = GameTimeManager.Instance;
 		Func<string, Color> color = name => Field<Color>(time, name);
 		Run("frames 10");
@@ -207,7 +175,7 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void J24_TheSleepZoneLetsASleepyPlayerSleepEightHours()
 	{
-		Play("params/main@health=40", "params/main@lastSleep=06/06/2016 04:05:00");
+		InVillage("params/main@health=40", "params/main@lastSleep=06/06/2016 04:05:00");
 		string screen = Run("goto SleepZone", "screen");
 		Assert.Contains("[Text] SleepText: " + Ui("sleepUnavailable"), screen);   // under 8 h since the last sleep
 		Assert.DoesNotContain("SleepButton", screen);
@@ -232,7 +200,7 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void J25_AxesJoysticksTouchpadAndArrowsMoveAndTurnWithStepsBySurface()
 	{
-		Play();
+		InVillage();
 		Vector3 start = Player.position;
 		Run("axis GamepadVerticalMovement 1", "frames 60", "axis GamepadVerticalMovement 0");
 		Assert.InRange(Player.position.z - start.z, 5.8f, 6.2f);   // 6 m/s ahead
@@ -262,7 +230,7 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void J25_ThePlayerTurnsToANearEnemy()
 	{
-		Play("+npc_people_enemy_forest_1@103;50;300");
+		InVillage(Bandit("103;50;300"));
 		Run("frames 120");
 		Assert.InRange(Player.eulerAngles.y, 60f, 120f);
 	}

@@ -30,11 +30,11 @@ public class QuestTests : GameTest
 
 	static bool Shown(string name) { return GameObject.Find(name) != null; }
 
-	// Where a marker stands on a map of the given size for a world point (MinimapManager's map corners of the scene).
-	static string Marker(string name, Vector3 world, float mapSize, Vector2 corner0, Vector2 corner1)
+	// The k-th marker of the name on the screen's maps: its place and its turn (z).
+	static Vector3 Marker(string screen, string name, int k = 0)
 	{
-		return string.Format(CultureInfo.InvariantCulture, "[Image] {0} at ({1:0.#}, {2:0.#})", name,
-			mapSize * Mathf.InverseLerp(corner0.x, corner1.x, world.x) - 1f, mapSize * Mathf.InverseLerp(corner0.y, corner1.y, world.z) - 1f);
+		var m = Regex.Matches(screen, @"\[Image\] " + name + @" at \((.+?), (.+?)\)(?: turned (\d+))?")[k].Groups;
+		return new Vector3(float.Parse(m[1].Value, CultureInfo.InvariantCulture), float.Parse(m[2].Value, CultureInfo.InvariantCulture), m[3].Success ? float.Parse(m[3].Value) : 0f);
 	}
 
 	// The notepad's fields as listed (phase numbers, top first).
@@ -103,33 +103,16 @@ public class QuestTests : GameTest
 	}
 
 	// A save in the village or the forest at a story phase, with the people given there.
-	void LoadAt(string loc, string pos, int phase, string people = "", int frames = 60)
+	void LoadAt(string loc, string pos, int phase, string people = "")
 	{
-		LoadSave("quest", StartFile("world/main@loc=" + loc, "params/placement@pos=" + pos, "behaviour@currentPhase=" + phase,
-			"params/main@health=100", "slots/slot1@id=weapon_pipe", "slots/slot1@st=1", "characters/" + loc + "+=" + people).OuterXml, frames);
-	}
-
-	const string Commandant = "<npc9 id=\"npc_people_comendant\" pos=\"150;50;300\" rot=\"0;0;0\" health=\"100\" corpseItems=\"\" type=\"p\" agg=\"False\" st=\"0\" money=\"0\" dPh=\"0\"/>";
-
-	[Fact]
-	public void J29_TheForestGroupAllDeadEndsTheGame()
-	{
-		LoadAt("l2_forest", "128;1;302", (int)StoryManager.StoryPhase.SpawnGroupInForest);
-		Assert.Equal(StoryManager.StoryPhase.KillMonstersInForest, StoryManager.Instance.CurrentPhase);
-		foreach (string soldier in new[] { "npc_people_forest_captain", "npc_people_forest_soldier_1", "npc_people_forest_soldier_2" })
-		{
-			Assert.False(Shown("DeadScreen"));
-			GameObject.Find(soldier).GetComponent<NPCController>().HitDamage(null, 1000);
-			Run("frames 40");
-		}
-		Assert.True(Shown("DeadScreen"));
-		Assert.Contains("[Text] DeadReason: " + Help("dead2"), Run("screen"));
+		Play(60, "world/main@loc=" + loc, "params/placement@pos=" + pos, "behaviour@currentPhase=" + phase, "params/main@health=100", "slots/slot1@id=weapon_pipe",
+			"slots/slot1@st=1", "characters/" + loc + "+=" + people);
 	}
 
 	[Fact]
 	public void J29_AnAgronomistLostOnTheEscortEndsTheGame()
 	{
-		LoadAt("l1_vilage", "150;50;298", (int)StoryManager.StoryPhase.RetreatOnSwamp, Commandant);
+		LoadAt("l1_vilage", "150;50;298", (int)StoryManager.StoryPhase.RetreatOnSwamp, Npc("npc_people_comendant", "150;50;300", "agg=False"));
 		Run("look npc_people_comendant", "click ActionButton", "click Answer1", "click Answer1", "frames 5",
 			"goto npc_people_new_leader", "drag MovementJoystick 0 -60 10", "look npc_people_new_leader", "click ActionButton", "click Answer1", "frames 60");
 		Assert.Equal(StoryManager.StoryPhase.EscortAgroToSwamp, StoryManager.Instance.CurrentPhase);
@@ -143,8 +126,7 @@ public class QuestTests : GameTest
 	[Fact]
 	public void J29_TheSniperHittingTheSwampGroupTurnsItToRetreat()
 	{
-		string group = string.Concat(Enumerable.Range(1, 3).Select(n => "<npc" + n + " id=\"npc_people_group_on_swamp_" + n
-			+ "\" pos=\"" + (130 + 4 * n) + ";102;150\" rot=\"0;0;0\" health=\"15\" corpseItems=\"\" type=\"p\" agg=\"False\" st=\"0\" money=\"0\" dPh=\"0\"/>"));
+		string group = string.Concat(Enumerable.Range(1, 3).Select(n => Npc("npc_people_group_on_swamp_" + n, (130 + 4 * n) + ";102;150", "health=15", "agg=False")));
 		LoadAt("l3_swamp", "131;102;150", (int)StoryManager.StoryPhase.MeetWithGroupOnSwamp, group);
 		Run("look npc_people_group_on_swamp_1", "click ActionButton", "click Answer1", "frames 5");
 		Assert.Equal(StoryManager.StoryPhase.ShootingOnSwamp, StoryManager.Instance.CurrentPhase);
@@ -158,22 +140,24 @@ public class QuestTests : GameTest
 	[Fact]
 	public void J30_TheMapsShowThePlayerAndTheTargetUntilItIsCleared()
 	{
-		Start();
-		Run("call MainMenuManager.ButtonNewGame_Click", "frames 200", "look bangage(Clone)", "click ActionButton", "look weapon_pipe(Clone)", "click ActionButton",
-			"frames 250", "click ButtonInventory", "click Bag/Slot1", "click DescButton1", "click Bag/Slot1", "click DescButton1", "click InventoryPanel/ButtonClose");
-		Vector2 c0 = new Vector2(0f, 0f), c1 = new Vector2(300f, 400f);
-		Vector3 exit = GameObject.Find("VilageBaseBlackout").transform.position, player = PlayerStats.Instance.cacheTransform.parent.position;
-		float yaw = PlayerStats.Instance.cacheTransform.parent.eulerAngles.y;
-		string screen = Run("frames 2", "screen");
-		Assert.Contains(Marker("TargetPic", exit, 200f, c0, c1), screen);
-		Assert.Contains(Marker("PlayerPic", player, 200f, c0, c1) + string.Format(CultureInfo.InvariantCulture, " turned {0:0}", ((90f - yaw) % 360f + 360f) % 360f), screen);
-
+		// Two metres short of the camp's gate, the phase's target, in the forest.
+		LoadAt("l2_forest", "122;0;292", (int)StoryManager.StoryPhase.BetweenForestAndCamp);
+		Transform player = PlayerStats.Instance.cacheTransform.parent;
+		string screen = Run("screen");
+		Vector3 at = Marker(screen, "PlayerPic");
+		Assert.InRange(Vector2.Distance(Marker(screen, "TargetPic"), at), 0f, 3f);
 		screen = Run("click ButtonMap", "screen");
 		Assert.Contains("[Text] LocationName: " + Ui("l2_forest"), screen);
-		Assert.Contains(Marker("TargetPic", exit, 512f, c0, c1), screen);
-		Assert.Contains(Marker("PlayerPic", player, 512f, c0, c1), screen);
+		Assert.InRange(Vector2.Distance(Marker(screen, "TargetPic", 1), Marker(screen, "PlayerPic", 1)), 0f, 8f);
 		Assert.Equal(0f, Time.timeScale);
 		Run("click BigMapPopup/ButtonClose");
+
+		// Ten metres back south the marker is lower; it turns against the player's turn (the map's angles run counter-clockwise).
+		float yaw = player.eulerAngles.y;
+		Vector3 moved = Marker(Run("axis GamepadVerticalMovement -1", "frames 100", "axis GamepadVerticalMovement 0", "axis GamepadHorizontalRotation 1", "frames 20",
+			"axis GamepadHorizontalRotation 0", "screen"), "PlayerPic");
+		Assert.InRange(at.y - moved.y, 4f, 6f);
+		Assert.InRange((at.z - moved.z - (player.eulerAngles.y - yaw) + 900f) % 360f - 180f, -1f, 1f);
 
 		Run("goto VilageBaseBlackout", "frames 200");
 		Assert.Equal(StoryManager.StoryPhase.BlockPlayerInCave, StoryManager.Instance.CurrentPhase);

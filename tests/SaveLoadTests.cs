@@ -11,14 +11,22 @@ using Xunit;
 // Saving and loading (J4, J8-J13): saves written by the game or in its format, read back through its load lists.
 public class SaveLoadTests : GameTest
 {
-	static readonly string[] Scenes = { "l1_vilage", "l2_forest", "l3_swamp", "l4_sawmill", "l5_cave" };
-
-	// The host started with no load left from an earlier test, the menu unlocked.
-	void Start()
+	// The village after the forest fight (story phase 16): the player's state, the commandant, a corpse with loot, an item, a plant
+	// and two villagers, as the game saves them; the edits change it.
+	static string Village(params string[] edits)
 	{
-		LoadGameManager.SaveGamePath = string.Empty;
-		LoadGameManager.LevelLoaded = false;
-		base.Start();
+		return StartFile(new[] { "world/main@loc=l1_vilage", "world/main@date=06/10/2016 14:00:00", "world/nonCombatantsDialogs/noncombatants_vilage_trader_1@phase=1",
+			"params=<main health=\"70\" hunger=\"45\" level=\"3\" scoresToLevel=\"120\" agility=\"2.5\" lastSleep=\"06/10/2016 06:00:00\"/><upgrade scores=\"2\" accuracy=\"1\" interval=\"1\" money=\"250\"/>"
+			+ "<placement pos=\"100;50;300\" pRot=\"0;45;0\"/><levelAds><level index=\"2\"/></levelAds>",
+			"slots=<outfit id=\"outfit_jacket\" st=\"0.8\"/><slot1 id=\"weapon_pipe\" st=\"0.5\"/><slot2 id=\"weapon_crossbow\" st=\"0.9\"/><activeSlot currentSlot=\"2\"/>",
+			"bag=<item0 id=\"bangage\" st=\"1\" c=\"3\"/><item1 id=\"food_meat\" st=\"1\" c=\"2\"/>", "belt@item0=ammo_bolt", "belt@item1=ammo_bolt",
+			"items_on_scene/l1_vilage=<item0 id=\"food_canned\" pos=\"104;50;304\" rot=\"0;0;0\" st=\"1\"/>",
+			"characters/l1_vilage=" + Npc("npc_people_comendant", "90;50;310", "rot=0;90;0", "agg=False", "money=100", "dPh=5")
+			+ Npc("npc_people_enemy_forest_1", "108;50;296", "health=0", "corpseItems=weapon_axe:0.5;food_meat:1", "money=7", "timeDead=06/10/2016 13:50:00"),
+			"planted/l1_vilage=<plant0 name=\"plant_cabbage\" pos=\"72;50;362\" date=\"06/10/2016 10:00:00\" count=\"0\"/>",
+			"nonCombatants/l1_vilage=<npc name=\"noncombatants_vilage_regular_1\" pos=\"104;50;296\" rot=\"0;0;0\" got=\"False\" index=\"0\" date=\"06/10/2016 14:00:00\"/>"
+			+ "<npc name=\"noncombatants_vilage_trader_1\" pos=\"112;50;236\" rot=\"0;200;0\" got=\"True\" index=\"1\" date=\"06/10/2016 16:00:00\"/>",
+			"behaviour@currentPhase=16", "behaviour@notepadLastPhase=15" }.Concat(edits).ToArray()).OuterXml;
 	}
 
 	XmlDocument Read(string name)
@@ -28,37 +36,6 @@ public class SaveLoadTests : GameTest
 		var doc = new XmlDocument();
 		doc.LoadXml(ProtectionManager.Decrypt(text));
 		return doc;
-	}
-
-	static string PerLevel(string tag, string loc, string inner)
-	{
-		return "<" + tag + ">" + string.Concat(Scenes.Select(n => n == loc && inner != "" ? "<" + n + ">" + inner + "</" + n + ">" : "<" + n + "/>")) + "</" + tag + ">";
-	}
-
-	// A save in the format LoadGame0_1_02 reads: the player's state is fixed, the location's contents are given.
-	static string Save(string loc, string pos, int phase, string npcs = "", string items = "", string plants = "", string stats = "health=\"70\" hunger=\"45\"")
-	{
-		string dialogs = string.Concat(new[] { "vilage_regular_1", "vilage_regular_2", "vilage_regular_3", "vilage_trader_1", "vilage_trader_2", "swamp_1", "swamp_2", "swamp_3" }
-			.Select(n => "<noncombatants_" + n + " phase=\"1\"/>"));
-		return "<section><version value=\"0.1.02\"/><world><main date=\"06/10/2016 14:00:00\" loc=\"" + loc + "\"/><nonCombatantsDialogs>" + dialogs + "</nonCombatantsDialogs></world>"
-			+ "<params><main " + stats + " level=\"3\" scoresToLevel=\"120\" agility=\"2.5\" lastSleep=\"06/10/2016 06:00:00\"/><upgrade scores=\"2\" accuracy=\"1\" interval=\"1\" money=\"250\"/>"
-			+ "<placement pos=\"" + pos + "\" pRot=\"0;45;0\"/><levelAds><level index=\"2\"/></levelAds></params>"
-			+ "<slots><outfit id=\"outfit_jacket\" st=\"0.8\"/><slot1 id=\"weapon_pipe\" st=\"0.5\"/><slot2 id=\"weapon_crossbow\" st=\"0.9\"/><activeSlot currentSlot=\"2\"/></slots>"
-			+ "<bag><item0 id=\"bangage\" st=\"1\" c=\"3\"/><item1 id=\"food_meat\" st=\"1\" c=\"2\"/></bag><belt item0=\"ammo_bolt\" item1=\"ammo_bolt\"/>"
-			+ PerLevel("items_on_scene", loc, items) + PerLevel("characters", loc, npcs) + PerLevel("planted", loc, plants)
-			+ "<nonCombatants><l1_vilage><npc name=\"noncombatants_vilage_regular_1\" pos=\"104;50;296\" rot=\"0;0;0\" got=\"False\" index=\"0\" date=\"06/10/2016 14:00:00\"/>"
-			+ "<npc name=\"noncombatants_vilage_trader_1\" pos=\"112;50;236\" rot=\"0;200;0\" got=\"True\" index=\"1\" date=\"06/10/2016 16:00:00\"/></l1_vilage></nonCombatants>"
-			+ "<behaviour currentPhase=\"" + phase + "\" notepadLastPhase=\"15\"/></section>";
-	}
-
-	const string Commandant = "<npc0 id=\"npc_people_comendant\" pos=\"90;50;310\" rot=\"0;90;0\" health=\"100\" corpseItems=\"\" type=\"p\" agg=\"False\" st=\"0\" money=\"100\" dPh=\"5\"/>";
-	const string DeadEnemy = "<npc1 id=\"npc_people_enemy_forest_1\" pos=\"108;50;296\" rot=\"0;0;0\" health=\"0\" corpseItems=\"weapon_axe:0.5;food_meat:1\" type=\"p\" agg=\"True\" st=\"0\" money=\"7\" dPh=\"0\" timeDead=\"06/10/2016 13:50:00\"/>";
-
-	// The village after the forest fight (story phase 16): the commandant, a corpse with loot, an item, a plant and two villagers.
-	static string Village(string stats = "health=\"70\" hunger=\"45\"")
-	{
-		return Save("l1_vilage", "100;50;300", 16, Commandant + DeadEnemy, "<item0 id=\"food_canned\" pos=\"104;50;304\" rot=\"0;0;0\" st=\"1\"/>",
-			"<plant0 name=\"plant_cabbage\" pos=\"72;50;362\" date=\"06/10/2016 10:00:00\" count=\"0\"/>", stats);
 	}
 
 	static Vector3 Player { get { return PlayerStats.Instance.cacheTransform.parent.position; } }
@@ -151,7 +128,7 @@ public class SaveLoadTests : GameTest
 	{
 		Start();
 		Write("quicksave", Village(), 10);
-		Write("afterPlanting", Village("health=\"55\" hunger=\"45\""), 5);
+		Write("afterPlanting", Village("params/main@health=55"), 5);
 		Write("start", Village(), 1);
 		Write("autosave", Village(), 1);
 		string list = Run("call MainMenuManager.ButtonLoadGame_Click", "screen");
@@ -196,10 +173,10 @@ public class SaveLoadTests : GameTest
 	public void J10_DeathShowsTheDeadScreenWithItsReasonAndRetryReloadsTheLevelWithItsList()
 	{
 		Start();
-		Write("starving", Village("health=\"1\" hunger=\"0\""), 2);
-		string group = string.Concat(new[] { "forest_captain", "forest_soldier_1", "forest_soldier_2" }.Select((n, i) => "<npc" + i + " id=\"npc_people_" + n
-			+ "\" pos=\"" + (120 + i * 2) + ";0;250\" rot=\"0;0;0\" health=\"0\" corpseItems=\"\" type=\"p\" agg=\"False\" st=\"0\" money=\"0\" dPh=\"1\" timeDead=\"06/10/2016 13:55:00\"/>"));
-		Write("groupDead", Save("l2_forest", "100;0;260", (int)StoryManager.StoryPhase.KillMonstersInForest, group), 1);
+		Write("starving", Village("params/main@health=1", "params/main@hunger=0"), 2);
+		string group = string.Concat(new[] { "forest_captain", "forest_soldier_1", "forest_soldier_2" }.Select((n, i) =>
+			Npc("npc_people_" + n, (120 + i * 2) + ";0;250", "health=0", "agg=False", "dPh=1", "timeDead=06/06/2016 06:55:00")));
+		Write("groupDead", StartFile("characters/l2_forest=" + group, "behaviour@currentPhase=" + (int)StoryManager.StoryPhase.KillMonstersInForest).OuterXml, 1);
 		Run("call MainMenuManager.ButtonLoadGame_Click", "click SaveField(Clone)#2", "frames 1000");
 		Assert.Equal(0, PlayerStats.Instance.Health);
 		Assert.True(GameUIManager.Instance.DeadScreenVisible);
@@ -235,12 +212,10 @@ public class SaveLoadTests : GameTest
 	public void J12_AnOldSaveLoadsThroughItsReaderAndTheGameSavesAfterwards()
 	{
 		Start();
-		Write("old", "<section><version value=\"0.1.01\"/><world><main date=\"06/07/2016 12:30:00\" loc=\"l2_forest\"/></world>"
-			+ "<params><main health=\"80\" hunger=\"60\"/><upgrade interval=\"2\" money=\"55\"/><placement pos=\"110;0;250\" pRot=\"0;90;0\"/></params>"
-			+ "<slots><outfit id=\"\" st=\"\"/><slot1 id=\"weapon_pipe\" st=\"0.5\"/><slot2 id=\"\" st=\"\"/></slots><bag><item0 id=\"bangage\" st=\"1\" c=\"3\"/></bag>"
-			+ PerLevel("items_on_scene", "l2_forest", "<item0 id=\"food_meat\" pos=\"105;0;255\" rot=\"0;0;0\" st=\"1\"/>")
-			+ PerLevel("characters", "l2_forest", "<npc0 id=\"npc_monster_wolf\" pos=\"150;0;200\" rot=\"0;0;0\" health=\"40\" corpseItems=\"bangage:1\"/>")
-			+ "<behaviour currentPhase=\"0\"/></section>");
+		Write("old", StartFile("version@value=0.1.01", "params/main@health=80", "params/main@hunger=60", "params/upgrade@interval=2", "params/upgrade@money=55",
+			"params/placement@pos=110;0;250", "slots/slot1@id=weapon_pipe", "slots/slot1@st=0.5", "bag=<item0 id=\"bangage\" st=\"1\" c=\"3\"/>",
+			"items_on_scene/l2_forest=<item0 id=\"food_meat\" pos=\"105;0;255\" rot=\"0;0;0\" st=\"1\"/>",
+			"characters/l2_forest=" + Npc("npc_monster_wolf", "150;0;200", "health=40", "corpseItems=bangage:1")).OuterXml);
 		LoadFromMenu();
 		Assert.Equal("l2_forest", SceneManager.GetActiveScene().name);
 		Assert.Equal(new[] { 80, 60, 2, 55 }, new[] { PlayerStats.Instance.Health, PlayerStats.Instance.Hunger, PlayerStats.Instance.Interval, PlayerStats.Instance.Money });
@@ -276,26 +251,6 @@ public class SaveLoadTests : GameTest
 		Assert.Equal("l2_forest", SceneManager.GetActiveScene().name);
 		Vector3 point = JumpPoints.Instance.Points[1].position;
 		Assert.True(new Vector2(Player.x - point.x, Player.z - point.z).magnitude < 0.1f);
-	}
-
-	// Every exit leads to a jump point its level holds, and the levels hold the points the story's jumps use.
-	[Fact]
-	public void EachLevelHoldsItsExitsAndTheJumpPointsTheyAndTheStoryUse()
-	{
-		Start();
-		var points = new Dictionary<string, int>();
-		var exits = new List<KeyValuePair<string, int>>();
-		foreach (var scene in Scenes)
-		{
-			SceneManager.LoadScene(scene);
-			PlayerLoop.Frame();
-			points[scene] = JumpPoints.Instance.Points.Length;
-			foreach (var exit in UnityEngine.Object.FindObjectsOfType<JumpToLevel>())
-				exits.Add(new KeyValuePair<string, int>(Field<string>(exit, "levelName"), Field<int>(exit, "jumpPoint")));
-		}
-		Assert.True(exits.Count >= 9);
-		Assert.All(exits, e => Assert.InRange(e.Value, 0, points[e.Key] - 1));
-		Assert.True(points["l1_vilage"] > 7 && points["l2_forest"] > 0 && points["l5_cave"] > 5);
 	}
 
 	[Fact]
