@@ -154,9 +154,12 @@ public class SaveLoadTests : GameTest
 		Write("afterPlanting", Village("health=\"55\" hunger=\"45\""), 5);
 		Write("start", Village(), 1);
 		Write("autosave", Village(), 1);
+		Write("plantingOnSwamp", Village(), 20);
+		Write("killForestMonsters", Village(), 15);
 		string list = Run("call MainMenuManager.ButtonLoadGame_Click", "screen");
 		var names = list.Split('\n').Where(l => l.StartsWith("[Button] SaveField")).ToArray();
-		Assert.Equal(2, names.Length);
+		Assert.Equal(4, names.Length);
+		Assert.DoesNotContain(names, n => n.Contains("plantingOnSwamp") || n.Contains("killForestMonsters"));
 		Assert.Contains(LocalizationSavesNames.Instance.GetTextFromDict("afterPlanting"), names[0]);
 		Assert.Contains(LocalizationSavesNames.Instance.GetTextFromDict("quicksave"), names[1]);
 
