@@ -243,7 +243,7 @@ public class SaveLoadTests : GameTest
 			+ "<slots><outfit id=\"\" st=\"\"/><slot1 id=\"weapon_pipe\" st=\"0.5\"/><slot2 id=\"\" st=\"\"/></slots><bag><item0 id=\"bangage\" st=\"1\" c=\"3\"/></bag>"
 			+ PerLevel("items_on_scene", "l2_forest", "<item0 id=\"food_meat\" pos=\"105;0;255\" rot=\"0;0;0\" st=\"1\"/>")
 			+ PerLevel("characters", "l2_forest", "<npc0 id=\"npc_monster_wolf\" pos=\"150;0;200\" rot=\"0;0;0\" health=\"40\" corpseItems=\"bangage:1\"/>")
-			+ "<behaviour currentPhase=\"0\"/></section>");
+			+ "<behaviour currentPhase=\"26\"/></section>");
 		LoadFromMenu();
 		Assert.Equal("l2_forest", SceneManager.GetActiveScene().name);
 		Assert.Equal(new[] { 80, 60, 2, 55 }, new[] { PlayerStats.Instance.Health, PlayerStats.Instance.Hunger, PlayerStats.Instance.Interval, PlayerStats.Instance.Money });
@@ -258,6 +258,9 @@ public class SaveLoadTests : GameTest
 		Assert.Equal("0.1.02", save.SelectSingleNode("section/version").Attributes["value"].Value);
 		Assert.Equal("80", save.SelectSingleNode("section/params/main").Attributes["health"].Value);
 		Assert.Equal("weapon_pipe", save.SelectSingleNode("section/slots/slot1").Attributes["id"].Value);
+		Run("goto ExitToVilage", "click BtnOk", "frames 5");
+		Vector3 point = JumpPoints.Instance.Points[0].position;
+		Assert.True(new Vector2(Player.x - point.x, Player.z - point.z).magnitude < 0.1f);
 	}
 
 	[Fact]

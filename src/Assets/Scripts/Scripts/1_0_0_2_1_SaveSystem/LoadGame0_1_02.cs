@@ -292,7 +292,11 @@ public class LoadGame0_1_02 : MyBehaviour {
 		XmlDocument doc = new XmlDocument();
 		doc.LoadXml(ProtectionManager.Decrypt(xmlContent));
 		
-		foreach (XmlNode node in doc.SelectSingleNode("//section//planted//" + Application.loadedLevelName).ChildNodes) {
+		XmlNode levelNode = doc.SelectSingleNode("//section//planted//" + Application.loadedLevelName);
+		if (levelNode == null) {
+			return;
+		}
+		foreach (XmlNode node in levelNode.ChildNodes) {
 			LandedPlant landedPlant = Instantiate (Resources.Load<LandedPlant> ("Items/" + node.Attributes ["name"].Value));
 			Type plantType = landedPlant.GetType ();
 			landedPlant.cacheTransform.name = node.Attributes ["name"].Value;
