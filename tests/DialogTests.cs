@@ -174,6 +174,16 @@ public class DialogTests : GameTest
 		Assert.Contains("[Text] PlayerMoney: 56", Run("screen"));
 	}
 
+	// The worn axe in the bag and jacket worn, loaded from the save, leave the ones bought after new.
+	[Fact]
+	public void ItemsBoughtAfterALoadAreNew()
+	{
+		Load(19, 200, 100, "weapon_axe:1:0.5", new[] { 3, 2, 0, 6 }, "outfit_jacket");
+		Talk(Trader);
+		Run("click Answer1", "click TraderItems/Slot5", "click ActionSelected", "click TraderItems/Slot8", "click ActionSelected");
+		Assert.Equal(new[] { 0.5f, 1, 1 }, ItemsManager.Instance.ItemsInInventory.ItemsInBag.Select(i => i.GetComponent<Item>().State));
+	}
+
 	[Fact]
 	public void BuyChecksMoneyThenBagSpace()
 	{

@@ -130,13 +130,14 @@ public class LoadGame0_1_02 : MyBehaviour {
 		XmlDocument docInventory = new XmlDocument();
 		docInventory.LoadXml(ProtectionManager.Decrypt(xmlContent));
 		foreach (XmlNode node in docInventory.SelectSingleNode ("/section/bag").ChildNodes) {
-			GameObject item = GetItemFromResource (node.Attributes ["id"].Value);
+			GameObject item = Instantiate (GetItemFromResource (node.Attributes ["id"].Value));
 			item.GetComponent<Item> ().State = float.Parse (node.Attributes ["st"].Value);
 
 			int countItems = int.Parse (node.Attributes ["c"].Value);
 			for (int i = 0; i < countItems; i++) {
 				ItemsManager.Instance.MoveToBag (item);
 			}
+			Destroy (item);
 		}
 	}
 
@@ -166,9 +167,10 @@ public class LoadGame0_1_02 : MyBehaviour {
 				slotName = "slot" + slotNumb;
 			}
 
-			GameObject item = GetItemFromResource (id);
+			GameObject item = Instantiate (GetItemFromResource (id));
 			item.GetComponent<Item> ().State = float.Parse (XML.getValueFromSingleNode (saveGamePath, "/slots", slotName, "st"));
 			ItemsManager.Instance.MoveToBag (item);
+			Destroy (item);
 			ItemsManager.Instance.EquipItem (0, slotNumb);
 		}
 
@@ -273,6 +275,7 @@ public class LoadGame0_1_02 : MyBehaviour {
 				try {
 					List<GameObject> corpseItems = GetCorpseItems (node.Attributes ["corpseItems"].Value);
 					NPCSpawner.Instance.SpawnSingleCharacter (node.Attributes ["id"].Value, pos, rot, corpseItems, timeDead, peopleState, guardPos, guardRot, dialogPhase, characterDied, spawnZoneIndex, aggressive, peopleMoney, healthCount);
+					corpseItems.ForEach (Destroy);
 				} catch {
 					NPCSpawner.Instance.SpawnSingleCharacter (node.Attributes ["id"].Value, pos, rot, null, timeDead, peopleState, guardPos, guardRot, dialogPhase, characterDied, spawnZoneIndex, null, peopleMoney, healthCount);
 				}
@@ -348,7 +351,7 @@ public class LoadGame0_1_02 : MyBehaviour {
 				string itemId = item.Split (':')[0];
 				string state = item.Split (':')[1];
 
-				GameObject go = this.GetItemFromResource (itemId);
+				GameObject go = Instantiate (this.GetItemFromResource (itemId));
 				go.GetComponent<Item> ().State = float.Parse (state);
 				itemsList.Add (go);
 			}

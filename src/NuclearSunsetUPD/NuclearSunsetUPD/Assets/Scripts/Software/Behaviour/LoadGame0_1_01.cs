@@ -87,13 +87,14 @@ public class LoadGame0_1_01 : MyBehaviour
         xml.LoadXml(ProtectionManager.Decrypt(System.IO.File.ReadAllText(saveGamePath)));
         foreach (System.Xml.XmlNode node in xml.SelectSingleNode("/section/bag"))
         {
-            GameObject obj = GetItemFromResource(node.Attributes["id"].Value);
+            GameObject obj = Instantiate(GetItemFromResource(node.Attributes["id"].Value));
             obj.GetComponent<Item>().State = float.Parse(node.Attributes["st"].Value);
             int count = int.Parse(node.Attributes["c"].Value);
             for (int i = 0; i < count; i++)
             {
                 ItemsManager.Instance.MoveToBag(obj);
             }
+            Destroy(obj);
         }
     }
         
@@ -104,9 +105,10 @@ public class LoadGame0_1_01 : MyBehaviour
             string slot = "outfit";
             if (slotNumb != 0)
                 slot = "slot" + slotNumb;
-            GameObject obj = GetItemFromResource(id);
+            GameObject obj = Instantiate(GetItemFromResource(id));
             obj.GetComponent<Item>().State = float.Parse(XML.getValueFromSingleNode(saveGamePath, "/slots", slot, "st"));
             ItemsManager.Instance.MoveToBag(obj);
+            Destroy(obj);
             ItemsManager.Instance.EquipItem(0, slotNumb);
         }
     }
@@ -176,6 +178,7 @@ public class LoadGame0_1_01 : MyBehaviour
                     List<GameObject> corpseItems = GetCorpseItems(node.Attributes["corpseItems"].Value);
 
                     NPCSpawner.Instance.SpawnSingleCharacter(node.Attributes["id"].Value, spawnVector, rotVector, corpseItems, health: int.Parse(node.Attributes["health"].Value));
+                    corpseItems.ForEach(Destroy);
                 }
                 catch
                 {
@@ -222,7 +225,7 @@ public class LoadGame0_1_01 : MyBehaviour
                 string id = itemStr.Split(':')[0];
                 string state = itemStr.Split(':')[1];
 
-                GameObject obj = GetItemFromResource(id);
+                GameObject obj = Instantiate(GetItemFromResource(id));
                 obj.GetComponent<Item>().State = float.Parse(state);
 
                 items.Add(obj);
