@@ -83,6 +83,18 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
+	public void TheCrossbowShootsAgainAfterASlotChangeInItsShot()
+	{
+		Play(Bolts(3).Concat(new[] { "slots/slot1@id=weapon_pipe", "slots/slot1@st=1", "slots/slot2@id=weapon_crossbow", "slots/slot2@st=1" }).ToArray());
+		for (int i = 0; i < 60 && BoltsOnBelt == 3; i++)
+			Run("call GameUIManager.ButtonAttack_Click", "frames 5");
+		Run("call GameUIManager.ButtonChangeSlot_Click", "call GameUIManager.ButtonChangeSlot_Click");
+		for (int i = 0; i < 60 && BoltsOnBelt == 2; i++)
+			Run("call GameUIManager.ButtonAttack_Click", "frames 10");
+		Assert.Equal(1, BoltsOnBelt);
+	}
+
+	[Fact]
 	public void AWornRangedWeaponJamsAndTheNextPressFixesIt()
 	{
 		Play(Bolts(3).Concat(new[] { "slots/slot2@id=weapon_crossbow", "slots/slot2@st=0.1" }).ToArray());

@@ -25,6 +25,9 @@ public class RangedWeaponController : MyBehaviour
     {
         if (GameUIManager.Instance != null) GameUIManager.Instance.SetBreakMessageVisible(weaponBroken);
         if (arrowMeshRenderer != null) arrowMeshRenderer.enabled = false;
+        shotingAnimationPlaying = fixingBreak = false;
+        intervalTimer = 0f;
+        animatorIdle.enabled = true;
     }
 
     public void MakeShot()
