@@ -167,6 +167,20 @@ public class ItemsTests : GameTest
 	}
 
 	[Fact]
+	public void Rule_AHarvestThatDoesNotFitTheBagLiesAtThePlant()
+	{
+		Village("<plant0 name=\"plant_cabbage\" pos=\"68;50;356\" date=\"06/07/2016 03:00:00\" count=\"2\"/>");
+		var food = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Items/food_meat"));
+		for (int i = 1; i <= 15; i++)
+		{
+			food.GetComponent<Item>().State = i / 100f;
+			ItemsManager.Instance.MoveToBag(food);
+		}
+		Run("look plant_cabbage", "click ActionButton", "frames 2");
+		Assert.Equal(new[] { new Vector3(68, 50, 356), new Vector3(68, 50, 356) }, Lying("food_cabbage").Select(c => c.transform.position));
+	}
+
+	[Fact]
 	public void Rule_TenOfOneIdAndStateStackInASlot()
 	{
 		NewGame();

@@ -46,7 +46,8 @@ public class LandedPlant : MyBehaviour
 		GameObject harvest = Resources.Load<GameObject>("Items/" + harvestID);
 		for (int i = 0; i < countDroped; i++)
 		{
-			ItemsManager.Instance.MoveToBag(harvest);
+			if (!ItemsManager.Instance.MoveToBag(harvest))
+				ItemsManager.Instance.AddToDropedShowOnScene(harvest, 1f, cacheTransform.position, Vector3.zero, false);
 		}
 		Destroy(cacheGameObject);
 	}
