@@ -42,6 +42,8 @@ static class LevelScene
 	public static Level Build(string scene, float ground, Vector3 start)
 	{
 		var l = new Level { Scene = scene, Ground = ground };
+		// The manager that loads the save into the scene starts first: the spawn zones' Start clears what it loaded in their excluded phases.
+		Obj("LoadGameManager", null, typeof(LoadGameManager));
 		Common.Services();
 		l.Templates = Obj("Templates", null).Off();
 
@@ -90,12 +92,6 @@ static class LevelScene
 		Set(sleep, "sleepLength", 2f);
 		Set(sleep, "sleepEffect", l.Named["SleepEffect"]);
 		return l;
-	}
-
-	// After the level's own part: the manager that loads the save into the scene starts last.
-	public static void Finish(Level l)
-	{
-		Obj("LoadGameManager", null, typeof(LoadGameManager));
 	}
 
 	static void BuildPlayer(Level l, Vector3 start)

@@ -81,7 +81,6 @@ static class Levels
 				case "ClosingEnterToCave3": ph.At(206f, 50f, 270f).Box(4f, 4f, 4f, true); break;
 			}
 		});
-		LevelScene.Finish(l);
 	}
 
 	static void Forest()
@@ -119,7 +118,6 @@ static class Levels
 			}
 		});
 		Set(l.Story.C<StoryManager>(), "startGameBarrier", barrier);
-		LevelScene.Finish(l);
 	}
 
 	static void Swamp()
@@ -137,7 +135,6 @@ static class Levels
 			if (ph.name == "ShootingOnSwamp")
 				ph.At(152f, 102f, 196f).Box(24f, 6f, 4f, true);
 		});
-		LevelScene.Finish(l);
 	}
 
 	static void Sawmill()
@@ -151,7 +148,6 @@ static class Levels
 		Zone(l, "SpawnZoneDogs", 2, 100f, 102f, 60f, 100f, 2, new[] { "npc_monster_dog_agro" },
 			StoryManager.StoryPhase.WaitSpawnEnemiesOnSawmill, StoryManager.StoryPhase.KillEnemiesOnSawmill);
 		Story(l, null);
-		LevelScene.Finish(l);
 	}
 
 	static void Cave()
@@ -167,7 +163,6 @@ static class Levels
 			if (ph.name == "CommandantAfterPlanting")
 				Set(ph.C<CommandantAfterPlanting>(), "commandantName", "npc_people_comendant");
 		});
-		LevelScene.Finish(l);
 	}
 
 	// The map's world bounds (x, z of its bottom-left and top-right corners).

@@ -146,7 +146,6 @@ public class SpawnZone : MyBehaviour {
     void OnChangedStoryPhase () {
         if (InExclusion) {
             RemoveAllInThisArea();
-            StartCoroutine(WaitAllSpawnedAndRemove());
         }
     }
 
