@@ -131,9 +131,12 @@ public class SaveLoadTests : GameTest
 		Write("afterPlanting", Village("params/main@health=55"), 5);
 		Write("start", Village(), 1);
 		Write("autosave", Village(), 1);
+		Write("plantingOnSwamp", Village(), 20);
+		Write("killForestMonsters", Village(), 15);
 		string list = Run("call MainMenuManager.ButtonLoadGame_Click", "screen");
 		var names = list.Split('\n').Where(l => l.StartsWith("[Button] SaveField")).ToArray();
-		Assert.Equal(2, names.Length);
+		Assert.Equal(4, names.Length);
+		Assert.DoesNotContain(names, n => n.Contains("plantingOnSwamp") || n.Contains("killForestMonsters"));
 		Assert.Contains(LocalizationSavesNames.Instance.GetTextFromDict("afterPlanting"), names[0]);
 		Assert.Contains(LocalizationSavesNames.Instance.GetTextFromDict("quicksave"), names[1]);
 
@@ -212,9 +215,10 @@ public class SaveLoadTests : GameTest
 	public void J12_AnOldSaveLoadsThroughItsReaderAndTheGameSavesAfterwards()
 	{
 		Start();
+		// version 0.1.01 wrote no plants
 		Write("old", StartFile("version@value=0.1.01", "params/main@health=80", "params/main@hunger=60", "params/upgrade@interval=2", "params/upgrade@money=55",
 			"params/placement@pos=110;0;250", "slots/slot1@id=weapon_pipe", "slots/slot1@st=0.5", "bag=<item0 id=\"bangage\" st=\"1\" c=\"3\"/>",
-			"items_on_scene/l2_forest=<item0 id=\"food_meat\" pos=\"105;0;255\" rot=\"0;0;0\" st=\"1\"/>",
+			"items_on_scene/l2_forest=<item0 id=\"food_meat\" pos=\"105;0;255\" rot=\"0;0;0\" st=\"1\"/>", "planted=", "behaviour@currentPhase=26",
 			"characters/l2_forest=" + Npc("npc_monster_wolf", "150;0;200", "health=40", "corpseItems=bangage:1")).OuterXml);
 		LoadFromMenu();
 		Assert.Equal("l2_forest", SceneManager.GetActiveScene().name);
@@ -230,6 +234,9 @@ public class SaveLoadTests : GameTest
 		Assert.Equal("0.1.02", save.SelectSingleNode("section/version").Attributes["value"].Value);
 		Assert.Equal("80", save.SelectSingleNode("section/params/main").Attributes["health"].Value);
 		Assert.Equal("weapon_pipe", save.SelectSingleNode("section/slots/slot1").Attributes["id"].Value);
+		Run("goto ExitToVilage", "click BtnOk", "frames 5");
+		Vector3 point = JumpPoints.Instance.Points[0].position;
+		Assert.True(new Vector2(Player.x - point.x, Player.z - point.z).magnitude < 0.1f);
 	}
 
 	[Fact]
