@@ -267,7 +267,7 @@ public static class HostCommands
 		return collider != null ? collider.bounds.center : go.transform.position;
 	}
 
-	// Walks the player (CharacterController.Move, a frame per step) to the object; triggers fire on the way.
+	// Walks the player (CharacterController.Move, a frame per step) to the object; triggers fire on the way. Not while MoveControl blocks movement.
 	static void Goto(string name)
 	{
 		var player = PlayerRoot();
@@ -275,6 +275,11 @@ public static class HostCommands
 		if (player == null || target == null)
 		{
 			Console.WriteLine("goto: " + (player == null ? "no player in the scene" : "no active object " + name));
+			return;
+		}
+		if (MoveControl.Instance != null && MoveControl.Instance.BlockingMove)
+		{
+			Console.WriteLine("goto: the game blocks movement (MoveControl.BlockingMove), the player stays at " + Format(player.position));
 			return;
 		}
 		var controller = player.GetComponent<CharacterController>();

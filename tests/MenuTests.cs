@@ -65,6 +65,7 @@ public class MenuTests : GameTest
 		Assert.Contains("[Text] HintText: " + HelpText.Instance.GetTextFromDict("help11"), screen);
 
 		Assert.Equal(StoryManager.StoryPhase.StartGame, StoryManager.Instance.CurrentPhase);
+		Assert.Contains("the game blocks movement", Run("goto ExitToVilage"));   // phase 0 holds the player
 		Vector3 placement = TypeConverter.StringToVector3(XML.getValueFromSingleNode(save, "/params", "placement", "pos"));
 		Vector3 player = PlayerStats.Instance.cacheTransform.parent.position;
 		Assert.True(new Vector2(player.x - placement.x, player.z - placement.z).magnitude < 0.5f);
