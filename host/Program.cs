@@ -391,9 +391,12 @@ public static class HostCommands
 		return string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##})", v.x, v.y, v.z);
 	}
 
-	// ---- screen: the active texts, buttons and partly filled images, in hierarchy order ----
+	// ---- screen: the active texts, buttons, partly filled images and images the game switches, in hierarchy order ----
 	static void PrintScreen()
 	{
+		// The objects the game holds to switch on and off (its components' GameObject fields).
+		var switched = new HashSet<object>(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.GetType().Assembly == typeof(PlayerStats).Assembly)
+			.SelectMany(b => b.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(GameObject)).Select(f => f.GetValue(b))));
 		foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
 		{
 			var text = go.GetComponent<Text>();
@@ -410,6 +413,8 @@ public static class HostCommands
 			var image = go.GetComponent<Image>();
 			if (image != null && image.enabled && image.fillAmount < 1f)
 				Console.WriteLine("[Image] " + go.name + " fill=" + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
+			else if (image != null && image.enabled && button == null && switched.Contains(go))
+				Console.WriteLine("[Image] " + go.name);
 			// A picture placed on a picture (a marker on a map): where it is, and its turn if any.
 			if (image != null && image.enabled && parent != null && parent.GetComponent<Image>() != null && ((RectTransform)go.transform).anchoredPosition != Vector2.zero)
 				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[Image] {0} at ({1:0.#}, {2:0.#}){3}", go.name, ((RectTransform)go.transform).anchoredPosition.x,

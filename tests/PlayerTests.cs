@@ -155,11 +155,13 @@ public class PlayerTests : GameTest
 
 		Play(Forest.Concat(new[] { "params/main@hunger=1", "params/main@health=2" }).ToArray());
 		Run("frames 910");   // a point of hunger each 15 s
-		Assert.Contains("[Image] SatietyLine fill=0" + Environment.NewLine, Run("key Escape", "screen", "key Escape"));
-		Assert.True(GameUIManager.Instance.HungerIconVisible && GameUIManager.Instance.BloodHitVisible);
+		string screen = Run("key Escape", "screen", "key Escape");
+		Assert.Contains("[Image] SatietyLine fill=0" + Environment.NewLine, screen);
+		Assert.Contains("[Image] HungerIcon", screen);
+		Assert.Contains("[Image] BloodHit", screen);
 		Run("frames 910");   // starving: a point of health each 15 s
 		Assert.Equal(1, PlayerStats.Instance.Health);
-		string screen = Run("frames 910", "screen");
+		screen = Run("frames 910", "screen");
 		Assert.Equal(0, PlayerStats.Instance.Health);
 		Assert.Contains("[Text] Title: " + Ui("deadTitle"), screen);
 		Assert.Contains("[Button] BtnDeadScreen", screen);
