@@ -54,6 +54,7 @@ static class LevelScene
 
 		var time = l.Time = Obj("GameTimeManager", null, typeof(GameTimeManager)).C<GameTimeManager>();
 		Set(time, "directionLight", light.C<Light>());
+		Set(time, "skyboxMat", RenderSettings.skybox = new Material());   // the scene's skybox, which the manager blends
 		Set(time, "morningLightmap", new Color(0.85f, 0.7f, 0.6f, 1f));
 		Set(time, "dayLightmap", new Color(1f, 1f, 1f, 1f));
 		Set(time, "eveningLightmap", new Color(0.8f, 0.55f, 0.45f, 1f));

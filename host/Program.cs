@@ -124,6 +124,9 @@ public static class HostCommands
 				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "screen {0}x{1}, fog {2}..{3}, LOD bias {4:0.##}, far clip: {5}", UnityEngine.Screen.width, UnityEngine.Screen.height,
 					RenderSettings.fogStartDistance, RenderSettings.fogEndDistance, QualitySettings.lodBias,
 					string.Join(", ", UnityEngine.Object.FindObjectsOfType<Camera>().Select(c => string.Format(CultureInfo.InvariantCulture, "{0} {1}", c.name, c.farClipPlane)))));
+				Console.WriteLine("fog colour " + Rgb(RenderSettings.fogColor) + ", ambient " + Rgb(RenderSettings.ambientLight) + ", sky blend "
+					+ (RenderSettings.skybox != null ? RenderSettings.skybox.GetFloat("_Blend").ToString("0.##", CultureInfo.InvariantCulture) : "-") + ", lightmaps "
+					+ string.Join(" ", LightmapSettings.lightmaps.Select(m => Rgb(m.lightmapFar.GetPixels().FirstOrDefault()))) + ", lights: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Light>().Select(l => l.name)));
 				break;
 			case "pause":
 				PlayerLoop.ApplicationPause(rest == "on");
@@ -435,6 +438,11 @@ public static class HostCommands
 				source.clip != null ? " " + source.clip.name + (source.isPlaying ? " playing" : " not playing") : "",
 				shots.Length > 0 ? " one-shot " + string.Join(",", shots.Select(c => c.name)) : "", source.loop ? " loop" : "", source.volume, source.mute ? " muted" : ""));
 		}
+	}
+
+	static string Rgb(Color c)
+	{
+		return string.Format(CultureInfo.InvariantCulture, "({0:0.##};{1:0.##};{2:0.##})", c.r, c.g, c.b);
 	}
 
 	static string Flat(string text)

@@ -27,6 +27,7 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 
 		public void SetFloat(string name, float value) { floats[name] = value; }
+		public float GetFloat(string name) { float value; floats.TryGetValue(name, out value); return value; }
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
 	}
 
@@ -175,6 +176,7 @@ namespace UnityEngine
 		public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
 		public static float fogStartDistance { get; set; } = 0f;
 		public static float fogEndDistance { get; set; } = 300f;
+		public static Material skybox { get; set; }
 	}
 
 	public static class QualitySettings

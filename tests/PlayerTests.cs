@@ -196,6 +196,7 @@ public class PlayerTests : GameTest
 		Near(RenderSettings.ambientLight, LightmapSettings.lightmaps[0].lightmapFar.GetPixels()[0]);   // white x ambient
 		var torch = Field<GameObject>(time, "playerTorch");
 		Assert.False(torch.activeSelf);
+		Assert.Contains("sky blend 0.92, ", Run("graphics"));
 
 		string screen = Run("frames 950", "screen");   // the sky follows every 15 s
 		Assert.Contains("[Text] TextTime: 22:01", screen);
@@ -204,6 +205,7 @@ public class PlayerTests : GameTest
 		Near(color("nightLightmap"), RenderSettings.ambientLight);
 		Near(color("nightFog"), RenderSettings.fogColor);
 		Near(color("nightLightmap"), LightmapSettings.lightmaps[0].lightmapFar.GetPixels()[0]);
+		Assert.Contains("lights: Directional Light, Torch", Run("graphics"));
 	}
 
 	[Fact]
