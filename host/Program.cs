@@ -82,6 +82,14 @@ public static class HostCommands
 			case "frames":
 				PlayerLoop.RunFrames(int.Parse(rest));
 				break;
+			case "wait":   // frames at 60 a second of real time, for what the game times by the clock (a sleep)
+				var clock = System.Diagnostics.Stopwatch.StartNew();
+				for (int frame = 1; frame <= float.Parse(rest, CultureInfo.InvariantCulture) * 60f; frame++)
+				{
+					PlayerLoop.Frame();
+					System.Threading.Thread.Sleep(Math.Max(0, frame * 1000 / 60 - (int)clock.ElapsedMilliseconds));
+				}
+				break;
 			case "call":
 				Call(rest);
 				break;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using NuclearSunset.Behaviour.Inventory.Types;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -223,11 +222,7 @@ public class PlayerTests : GameTest
 		Run("click SleepButton");
 		var effect = Field<GameObject>(SleepManager.Instance, "sleepEffect");
 		Assert.True(effect.activeSelf && Time.timeScale == 0f);
-		for (int i = 0; i < 100 && effect.activeSelf; i++)
-		{
-			Thread.Sleep(50);
-			Run("frames 1");
-		}
+		Run("wait 2.1");   // the sleep takes 2 s of real time
 		Assert.Equal(before.AddHours(8), GameTimeManager.Instance.GameTime);
 		Assert.Equal(90, PlayerStats.Instance.Health);
 		Assert.Contains("[Text] TextTime: " + before.AddHours(8).AddSeconds(59).ToString("HH:mm"), Run("frames 130", "screen"));
