@@ -132,6 +132,7 @@ static class LevelScene
 		Set(weapon, "hitEffectPrefab", hit.C<HitObjectEffect>());
 		var bullet = Obj("PlayerBullet", l.Templates, typeof(Rigidbody), typeof(SphereCollider), typeof(PlayerBullet));
 		bullet.C<SphereCollider>().radius = 0.05f;
+		bullet.C<Rigidbody>().useGravity = false;   // it flies straight by its script
 		foreach (var item in Resources.LoadAll<GameObject>("Items"))
 		{
 			var w = item.GetComponent<Weapon>();

@@ -1,6 +1,7 @@
 // Stands in for Unity's physics: colliders as plain shapes (box, sphere; capsule, mesh and character controller as
 // their bounds), Raycast, trigger enter/stay/exit by overlap each fixed step,
-// OnCollisionEnter for moving rigidbodies, Rigidbody (falls with gravity onto what is below) and CharacterController.Move.
+// OnCollisionEnter for moving rigidbodies (stopped by what lies on their path in a step, as continuous collision detection),
+// Rigidbody (falls with gravity onto what is below) and CharacterController.Move.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -150,6 +151,7 @@ namespace UnityEngine
 		public bool isKinematic;
 		public bool freezeRotation;
 		internal bool m_Moved;
+		internal Vector3? m_From;   // where it stood before this fixed step's FixedUpdate: its path starts there
 		public void MovePosition(Vector3 p) { transform.position = p; m_Moved = true; }
 	}
 
@@ -205,6 +207,29 @@ namespace UnityEngine
 			return Mathf.Max(dy, -gap);
 		}
 
+		// before FixedUpdate: where each body starts its path this step
+		internal static void MarkPaths()
+		{
+			foreach (Collider c in s_Colliders) { Rigidbody rb = c.attachedRigidbody; if (rb != null) rb.m_From = rb.transform.position; }
+		}
+
+		// how far a body goes along its path before it meets a solid collider there (continuous collision detection);
+		// one that came onto it since the last step (and still holds it) meets it where it stands
+		static float Reach(Collider self, Rigidbody rb, Vector3 path)
+		{
+			Bounds b = self.bounds, start = new Bounds(b.center - path, b.size);
+			var ray = new Ray(start.center, path);
+			float reach = path.magnitude;
+			foreach (Collider c in s_Colliders.ToArray())
+			{
+				if (!c.Live || c.isTrigger || c.attachedRigidbody == rb) continue;
+				Bounds cb = c.bounds;
+				if (start.Intersects(cb) && b.Intersects(cb) && !s_Contacts.Contains((self, c)) && !s_Contacts.Contains((c, self))) return 0f;
+				if (new Bounds(cb.center, cb.size + b.size).IntersectRay(ray, out float d) && d > 0f && d + 0.01f < reach) reach = d + 0.01f;
+			}
+			return reach;
+		}
+
 		static bool Moves(Collider c) => c.attachedRigidbody != null || c is CharacterController;
 
 		// one fixed step: bodies move, then trigger and collision messages by overlap of world bounds
@@ -222,6 +247,8 @@ namespace UnityEngine
 				float dy = Fall(c, step.y, 0.01f, out bool grounded);
 				rb.transform.position += Vector3.up * dy;
 				if (grounded && rb.velocity.y < 0f) rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
+				Vector3 path = rb.transform.position - (rb.m_From ?? rb.transform.position);
+				if (path != Vector3.zero) rb.transform.position = rb.m_From.Value + path.normalized * Reach(c, rb, path);
 			}
 			Collider[] live = s_Colliders.Where(c => c.Live).ToArray();
 			var bounds = live.ToDictionary(c => c, c => c.bounds);

@@ -70,6 +70,7 @@ namespace UnityEngine
 					s_FixedAccumulator -= Time.fixedDeltaTime;
 					Time.s_InFixed = true;
 					RunStarts();
+					Physics.MarkPaths();
 					Call("FixedUpdate");
 					Physics.Step();
 					StepCoroutines(Coroutine.Wait.FixedUpdate);

@@ -48,9 +48,9 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void J20_TheCrossbowSpendsBoltsThePipeFinishesAndTheKillLevelsUp()
 	{
-		// a sure shot (accuracy 100), the enemy 20 m ahead
+		// a sure shot (accuracy 100), the enemy 10 m ahead and coming
 		Play(Bolts(10).Concat(new[] { "params/upgrade@accuracy=100", "slots/slot1@id=weapon_pipe", "slots/slot1@st=0.6", "slots/slot2@id=weapon_crossbow",
-			"slots/slot2@st=1", "+npc_people_enemy_forest_1@100;50;320" }).ToArray());
+			"slots/slot2@st=1", "+npc_people_enemy_forest_1@100;50;310" }).ToArray());
 		var enemy = Npc("npc_people_enemy_forest_1");
 		string screen = Run("screen");
 		Assert.Contains("[Text] CountAmmo: 10", screen);   // the crossbow, equipped last, is in hand
@@ -59,7 +59,7 @@ public class PlayerTests : GameTest
 		for (int i = 0; i < 60 && enemy.Health == 50; i++)
 			Run("call GameUIManager.ButtonAttack_Click", "frames 10");
 		Assert.Equal(10, enemy.Health);   // a bolt does the crossbow's 40
-		Assert.InRange(BoltsOnBelt, 1, 9);
+		Assert.Equal(9, BoltsOnBelt);   // the first bolt hits
 		Assert.True(WeaponController.Instance.State < 1f);
 		Assert.Contains("[Text] CountAmmo: " + BoltsOnBelt, Run("screen"));
 
