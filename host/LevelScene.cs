@@ -56,6 +56,7 @@ static class LevelScene
 
 		var time = l.Time = Obj("GameTimeManager", null, typeof(GameTimeManager)).C<GameTimeManager>();
 		Set(time, "directionLight", light.C<Light>());
+		Set(time, "skyboxMat", RenderSettings.skybox = new Material());   // the scene's skybox, which the manager blends
 		Set(time, "morningLightmap", new Color(0.85f, 0.7f, 0.6f, 1f));
 		Set(time, "dayLightmap", new Color(1f, 1f, 1f, 1f));
 		Set(time, "eveningLightmap", new Color(0.8f, 0.55f, 0.45f, 1f));
@@ -127,6 +128,7 @@ static class LevelScene
 		Set(weapon, "hitEffectPrefab", hit.C<HitObjectEffect>());
 		var bullet = Obj("PlayerBullet", l.Templates, typeof(Rigidbody), typeof(SphereCollider), typeof(PlayerBullet));
 		bullet.C<SphereCollider>().radius = 0.05f;
+		bullet.C<Rigidbody>().useGravity = false;   // it flies straight by its script
 		foreach (var item in Resources.LoadAll<GameObject>("Items"))
 		{
 			var w = item.GetComponent<Weapon>();

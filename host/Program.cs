@@ -82,6 +82,14 @@ public static class HostCommands
 			case "frames":
 				PlayerLoop.RunFrames(int.Parse(rest));
 				break;
+			case "wait":   // frames at 60 a second of real time, for what the game times by the clock (a sleep)
+				var clock = System.Diagnostics.Stopwatch.StartNew();
+				for (int frame = 1; frame <= float.Parse(rest, CultureInfo.InvariantCulture) * 60f; frame++)
+				{
+					PlayerLoop.Frame();
+					System.Threading.Thread.Sleep(Math.Max(0, frame * 1000 / 60 - (int)clock.ElapsedMilliseconds));
+				}
+				break;
 			case "call":
 				Call(rest);
 				break;
@@ -124,6 +132,9 @@ public static class HostCommands
 				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "screen {0}x{1}, fog {2}..{3}, LOD bias {4:0.##}, far clip: {5}", UnityEngine.Screen.width, UnityEngine.Screen.height,
 					RenderSettings.fogStartDistance, RenderSettings.fogEndDistance, QualitySettings.lodBias,
 					string.Join(", ", UnityEngine.Object.FindObjectsOfType<Camera>().Select(c => string.Format(CultureInfo.InvariantCulture, "{0} {1}", c.name, c.farClipPlane)))));
+				Console.WriteLine("fog colour " + Rgb(RenderSettings.fogColor) + ", ambient " + Rgb(RenderSettings.ambientLight) + ", sky blend "
+					+ (RenderSettings.skybox != null ? RenderSettings.skybox.GetFloat("_Blend").ToString("0.##", CultureInfo.InvariantCulture) : "-") + ", lightmaps "
+					+ string.Join(" ", LightmapSettings.lightmaps.Select(m => Rgb(m.lightmapFar.GetPixels().FirstOrDefault()))) + ", lights: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Light>().Select(l => l.name)));
 				break;
 			case "pause":
 				PlayerLoop.ApplicationPause(rest == "on");
@@ -267,7 +278,7 @@ public static class HostCommands
 		return collider != null ? collider.bounds.center : go.transform.position;
 	}
 
-	// Walks the player (CharacterController.Move, a frame per step) to the object; triggers fire on the way.
+	// Walks the player (CharacterController.Move, a frame per step) to the object; triggers fire on the way. Not while MoveControl blocks movement.
 	static void Goto(string name)
 	{
 		var player = PlayerRoot();
@@ -275,6 +286,11 @@ public static class HostCommands
 		if (player == null || target == null)
 		{
 			Console.WriteLine("goto: " + (player == null ? "no player in the scene" : "no active object " + name));
+			return;
+		}
+		if (MoveControl.Instance != null && MoveControl.Instance.BlockingMove)
+		{
+			Console.WriteLine("goto: the game blocks movement (MoveControl.BlockingMove), the player stays at " + Format(player.position));
 			return;
 		}
 		var controller = player.GetComponent<CharacterController>();
@@ -386,9 +402,12 @@ public static class HostCommands
 		return string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##})", v.x, v.y, v.z);
 	}
 
-	// ---- screen: the active texts, buttons and partly filled images, in hierarchy order ----
+	// ---- screen: the active texts, buttons, partly filled images and images the game switches, in hierarchy order ----
 	static void PrintScreen()
 	{
+		// The objects the game holds to switch on and off (its components' GameObject fields).
+		var switched = new HashSet<object>(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.GetType().Assembly == typeof(PlayerStats).Assembly)
+			.SelectMany(b => b.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(GameObject)).Select(f => f.GetValue(b))));
 		foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
 		{
 			var text = go.GetComponent<Text>();
@@ -405,6 +424,8 @@ public static class HostCommands
 			var image = go.GetComponent<Image>();
 			if (image != null && image.enabled && image.fillAmount < 1f)
 				Console.WriteLine("[Image] " + go.name + " fill=" + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
+			else if (image != null && image.enabled && button == null && switched.Contains(go))
+				Console.WriteLine("[Image] " + go.name);
 			// A picture placed on a picture (a marker on a map): where it is, and its turn if any.
 			if (image != null && image.enabled && parent != null && parent.GetComponent<Image>() != null && ((RectTransform)go.transform).anchoredPosition != Vector2.zero)
 				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[Image] {0} at ({1:0.#}, {2:0.#}){3}", go.name, ((RectTransform)go.transform).anchoredPosition.x,
@@ -425,6 +446,11 @@ public static class HostCommands
 				source.clip != null ? " " + source.clip.name + (source.isPlaying ? " playing" : " not playing") : "",
 				shots.Length > 0 ? " one-shot " + string.Join(",", shots.Select(c => c.name)) : "", source.loop ? " loop" : "", source.volume, source.mute ? " muted" : ""));
 		}
+	}
+
+	static string Rgb(Color c)
+	{
+		return string.Format(CultureInfo.InvariantCulture, "({0:0.##};{1:0.##};{2:0.##})", c.r, c.g, c.b);
 	}
 
 	static string Flat(string text)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using NuclearSunset.Behaviour.Inventory.Types;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -45,9 +44,9 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void J20_TheCrossbowSpendsBoltsThePipeFinishesAndTheKillLevelsUp()
 	{
-		// a sure shot (accuracy 100), the enemy 20 m ahead
+		// a sure shot (accuracy 100), the enemy 10 m ahead and coming
 		InVillage(Bolts(10).Concat(new[] { "params/upgrade@accuracy=100", "slots/slot1@id=weapon_pipe", "slots/slot1@st=0.6", "slots/slot2@id=weapon_crossbow",
-			"slots/slot2@st=1", Bandit("100;50;320") }).ToArray());
+			"slots/slot2@st=1", Bandit("100;50;310") }).ToArray());
 		var enemy = UnityEngine.Object.FindObjectsOfType<NPCController>().First(n => n.name == "npc_people_enemy_forest_1");
 		string screen = Run("screen");
 		Assert.Contains("[Text] CountAmmo: 10", screen);   // the crossbow, equipped last, is in hand
@@ -56,7 +55,7 @@ public class PlayerTests : GameTest
 		for (int i = 0; i < 60 && enemy.Health == 50; i++)
 			Run("call GameUIManager.ButtonAttack_Click", "frames 10");
 		Assert.Equal(10, enemy.Health);   // a bolt does the crossbow's 40
-		Assert.InRange(BoltsOnBelt, 1, 9);
+		Assert.Equal(9, BoltsOnBelt);   // the first bolt hits
 		Assert.True(WeaponController.Instance.State < 1f);
 		Assert.Contains("[Text] CountAmmo: " + BoltsOnBelt, Run("screen"));
 
@@ -150,11 +149,13 @@ public class PlayerTests : GameTest
 
 		InVillage(Forest.Concat(new[] { "params/main@hunger=1", "params/main@health=2" }).ToArray());
 		Run("frames 910");   // a point of hunger each 15 s
-		Assert.Contains("[Image] SatietyLine fill=0" + Environment.NewLine, Run("key Escape", "screen", "key Escape"));
-		Assert.True(GameUIManager.Instance.HungerIconVisible && GameUIManager.Instance.BloodHitVisible);
+		string screen = Run("key Escape", "screen", "key Escape");
+		Assert.Contains("[Image] SatietyLine fill=0" + Environment.NewLine, screen);
+		Assert.Contains("[Image] HungerIcon", screen);
+		Assert.Contains("[Image] BloodHit", screen);
 		Run("frames 910");   // starving: a point of health each 15 s
 		Assert.Equal(1, PlayerStats.Instance.Health);
-		string screen = Run("frames 910", "screen");
+		screen = Run("frames 910", "screen");
 		Assert.Equal(0, PlayerStats.Instance.Health);
 		Assert.Contains("[Text] Title: " + Ui("deadTitle"), screen);
 		Assert.Contains("[Button] BtnDeadScreen", screen);
@@ -174,6 +175,7 @@ public class PlayerTests : GameTest
 		Near(RenderSettings.ambientLight, LightmapSettings.lightmaps[0].lightmapFar.GetPixels()[0]);   // white x ambient
 		var torch = Field<GameObject>(time, "playerTorch");
 		Assert.False(torch.activeSelf);
+		Assert.Contains("sky blend 0.92, ", Run("graphics"));
 
 		string screen = Run("frames 950", "screen");   // the sky follows every 15 s
 		Assert.Contains("[Text] TextTime: 22:01", screen);
@@ -182,6 +184,7 @@ public class PlayerTests : GameTest
 		Near(color("nightLightmap"), RenderSettings.ambientLight);
 		Near(color("nightFog"), RenderSettings.fogColor);
 		Near(color("nightLightmap"), LightmapSettings.lightmaps[0].lightmapFar.GetPixels()[0]);
+		Assert.Contains("lights: Directional Light, Torch", Run("graphics"));
 	}
 
 	[Fact]
@@ -199,11 +202,7 @@ public class PlayerTests : GameTest
 		Run("click SleepButton");
 		var effect = Field<GameObject>(SleepManager.Instance, "sleepEffect");
 		Assert.True(effect.activeSelf && Time.timeScale == 0f);
-		for (int i = 0; i < 100 && effect.activeSelf; i++)
-		{
-			Thread.Sleep(50);
-			Run("frames 1");
-		}
+		Run("wait 2.1");   // the sleep takes 2 s of real time
 		Assert.Equal(before.AddHours(8), GameTimeManager.Instance.GameTime);
 		Assert.Equal(90, PlayerStats.Instance.Health);
 		Assert.Contains("[Text] TextTime: " + before.AddHours(8).AddSeconds(59).ToString("HH:mm"), Run("frames 130", "screen"));
