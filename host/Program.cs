@@ -132,9 +132,9 @@ public static class HostCommands
 				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "screen {0}x{1}, fog {2}..{3}, LOD bias {4:0.##}, far clip: {5}", UnityEngine.Screen.width, UnityEngine.Screen.height,
 					RenderSettings.fogStartDistance, RenderSettings.fogEndDistance, QualitySettings.lodBias,
 					string.Join(", ", UnityEngine.Object.FindObjectsOfType<Camera>().Select(c => string.Format(CultureInfo.InvariantCulture, "{0} {1}", c.name, c.farClipPlane)))));
-				Console.WriteLine("fog colour " + Rgb(RenderSettings.fogColor) + ", ambient " + Rgb(RenderSettings.ambientLight) + ", sky blend "
+				Console.WriteLine("fog colour (" + Rgb(RenderSettings.fogColor) + "), ambient (" + Rgb(RenderSettings.ambientLight) + "), sky blend "
 					+ (RenderSettings.skybox != null ? RenderSettings.skybox.GetFloat("_Blend").ToString("0.##", CultureInfo.InvariantCulture) : "-") + ", lightmaps "
-					+ string.Join(" ", LightmapSettings.lightmaps.Select(m => Rgb(m.lightmapFar.GetPixels().FirstOrDefault()))) + ", lights: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Light>().Select(l => l.name)));
+					+ string.Join(" ", LightmapSettings.lightmaps.Select(m => "(" + Rgb(m.lightmapFar.GetPixels().FirstOrDefault()) + ")")) + ", lights: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Light>().Select(l => l.name)));
 				break;
 			case "pause":
 				PlayerLoop.ApplicationPause(rest == "on");
@@ -266,10 +266,15 @@ public static class HostCommands
 	}
 
 	// ---- goto / look ----
-	static Transform PlayerRoot()
+	// The player and the active object NAME; null (said why) when either is missing.
+	static Transform PlayerAnd(string command, string name, out GameObject target)
 	{
 		var controller = UnityEngine.Object.FindObjectOfType<CharacterController>();
-		return controller != null ? controller.transform : null;
+		target = FindActive(name, g => true);
+		if (controller != null && target != null)
+			return controller.transform;
+		Console.WriteLine(command + ": " + (controller == null ? "no player in the scene" : "no active object " + name));
+		return null;
 	}
 
 	static Vector3 Centre(GameObject go)
@@ -281,13 +286,9 @@ public static class HostCommands
 	// Walks the player (CharacterController.Move, a frame per step) to the object; triggers fire on the way. Not while MoveControl blocks movement.
 	static void Goto(string name)
 	{
-		var player = PlayerRoot();
-		var target = FindActive(name, g => true);
-		if (player == null || target == null)
-		{
-			Console.WriteLine("goto: " + (player == null ? "no player in the scene" : "no active object " + name));
+		var player = PlayerAnd("goto", name, out GameObject target);
+		if (player == null)
 			return;
-		}
 		if (MoveControl.Instance != null && MoveControl.Instance.BlockingMove)
 		{
 			Console.WriteLine("goto: the game blocks movement (MoveControl.BlockingMove), the player stays at " + Format(player.position));
@@ -334,13 +335,9 @@ public static class HostCommands
 	// Turns the body (yaw) and the camera (pitch) so the centre-screen ray meets the object.
 	static void Look(string name)
 	{
-		var player = PlayerRoot();
-		var target = FindActive(name, g => true);
-		if (player == null || target == null)
-		{
-			Console.WriteLine("look: " + (player == null ? "no player in the scene" : "no active object " + name));
+		var player = PlayerAnd("look", name, out GameObject target);
+		if (player == null)
 			return;
-		}
 		var camera = player.GetComponentInChildren<Camera>().transform;
 		Vector3 point = Centre(target), flat = point - player.position;
 		flat.y = 0f;
@@ -450,7 +447,7 @@ public static class HostCommands
 
 	static string Rgb(Color c)
 	{
-		return string.Format(CultureInfo.InvariantCulture, "({0:0.##};{1:0.##};{2:0.##})", c.r, c.g, c.b);
+		return string.Format(CultureInfo.InvariantCulture, "{0:0.##};{1:0.##};{2:0.##}", c.r, c.g, c.b);
 	}
 
 	static string Flat(string text)
@@ -476,8 +473,7 @@ public static class HostCommands
 		var image = go.GetComponent<Image>();
 		if (image == null || image.color == Color.white)
 			return "";
-		var c = image.color;
-		return string.Format(CultureInfo.InvariantCulture, " (tint {0:0.##};{1:0.##};{2:0.##})", c.r, c.g, c.b);
+		return " (tint " + Rgb(image.color) + ")";
 	}
 
 	// Console output kept for Run's return value while it still goes to the console.
