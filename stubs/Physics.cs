@@ -211,7 +211,7 @@ namespace UnityEngine
 			Bounds b = self.bounds, start = new Bounds(b.center - path, b.size);
 			var ray = new Ray(start.center, path);
 			float reach = path.magnitude;
-			foreach (Collider c in s_Colliders.ToArray())
+			foreach (Collider c in s_Colliders)
 			{
 				if (!c.Live || c.isTrigger || c.attachedRigidbody == rb) continue;
 				Bounds cb = c.bounds;
