@@ -156,7 +156,7 @@ static class Levels
 		Map(l, -60f, -40f, 40f, 60f);
 		Points(l, new Vector3(0.6f, 1f, -10.3f), new Vector3(-8f, 1f, 8f), new Vector3(10f, 1f, -4f), new Vector3(-20f, 1f, -8f),
 			new Vector3(-4f, 1f, 20f), new Vector3(2.5f, 1f, -13.5f));
-		Exit(l, "ExitToVilage", -15.6f, 2.13f, 3.58f, "l1_vilage", 5);
+		Exit(l, "ExitToVilage", -15.6f, 2.13f, 3.58f, "l1_vilage", 3);
 		Exit(l, "ExitToVilageEast", 19.14f, 2.17f, -8.16f, "l1_vilage", 5);
 		Story(l, ph =>
 		{

@@ -34,6 +34,7 @@ public static class HostCommands
 	const float WalkSpeed = 6f;   // m/s, the speed MoveControl moves at
 	static bool registered;
 	static Tee tee;
+	static TextWriter console;   // Console.Out as SetOut left it: a synchronized wrapper of tee
 
 	// Registers the scenes (once) and loads MainMenu. Returns what was printed.
 	public static string Boot()
@@ -69,8 +70,11 @@ public static class HostCommands
 
 	static void Capture()
 	{
-		if (tee == null || Console.Out != tee)
-			Console.SetOut(tee = new Tee(Console.Out is Tee t ? t.Inner : Console.Out));
+		if (Console.Out != console)
+		{
+			Console.SetOut(tee = new Tee(Console.Out));
+			console = Console.Out;
+		}
 	}
 
 	static void Execute(string line)
