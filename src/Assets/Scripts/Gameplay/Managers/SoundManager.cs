@@ -73,6 +73,7 @@ public class SoundManager : MonoBehaviour
 				sourceBackTheme.clip = caveTheme;
 				break;
 		}
+		sourceBackTheme.Play();
 	}
 
 	public void BackroundPlayed(bool enabled)
@@ -80,11 +81,13 @@ public class SoundManager : MonoBehaviour
 		if(coroutineFadingSound != null)
 		{
 			StopCoroutine(coroutineFadingSound);
+			nowBackMusicFading = false;
 		}
 
 		if (enabled)
 		{
 			sourceBackTheme.volume = maxBackgroundThemeVolume;
+			sourceBackgroundEffects.volume = maxBackgroundEffectsVolume;
 			sourceBackTheme.UnPause();
 		}
 		else
