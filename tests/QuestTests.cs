@@ -136,6 +136,18 @@ public class QuestTests : GameTest
 		Assert.Contains("[Text] HintText: " + Help("help18"), Run("frames 30", "screen"));
 	}
 
+	// The forest's barrier thickens the fog while the player is in it; stepping out and back in before it clears still gives the fog back.
+	[Fact]
+	public void J29_TheForestBarrierFogClearsAfterTheLastExit()
+	{
+		LoadAt("l2_forest", "143;0;62", (int)StoryManager.StoryPhase.BetweenForestAndCamp);
+		float fog = RenderSettings.fogEndDistance;
+		Run("goto BarrierFog", "frames 900");
+		Assert.Equal(0f, RenderSettings.fogEndDistance);
+		Run("goto MonsterPoint3", "goto BarrierFog", "goto MonsterPoint3", "frames 900");
+		Assert.Equal(fog, RenderSettings.fogEndDistance);
+	}
+
 	// The minimap and the big map: the player's place and heading, the phase's target; no marker once it is cleared.
 	[Fact]
 	public void J30_TheMapsShowThePlayerAndTheTargetUntilItIsCleared()

@@ -9,13 +9,16 @@ public class BarrierFog : MyBehaviour {
 	void OnTriggerEnter(Collider other) {
 		if (other.gameObject.layer == 10) {
 			Debug.Log ("player in fog");
+			StopAllCoroutines ();
 			StartCoroutine (this.FogIncrement());
 		}
 	}
 
 	private const float fogIncrementSpeed = 5f;
 	private IEnumerator FogIncrement () {
-		startFogValue = RenderSettings.fogEndDistance;
+		if (startFogValue == 0) {
+			startFogValue = RenderSettings.fogEndDistance;
+		}
 		while (RenderSettings.fogEndDistance > 0f) {			
 			RenderSettings.fogEndDistance -= fogIncrementSpeed * Time.deltaTime;
 			if (RenderSettings.fogEndDistance < 0f) {
@@ -28,10 +31,11 @@ public class BarrierFog : MyBehaviour {
 
 	private IEnumerator FogDecrease () {
 		while (RenderSettings.fogEndDistance < startFogValue) {			
-			RenderSettings.fogEndDistance += fogIncrementSpeed * Time.deltaTime;
+			RenderSettings.fogEndDistance += fogDecreaseSpeed * Time.deltaTime;
 			yield return null;
 		}
 		RenderSettings.fogEndDistance = startFogValue;
+		startFogValue = 0;
 	}
 
 	void OnTriggerExit(Collider other) {
@@ -46,6 +50,7 @@ public class BarrierFog : MyBehaviour {
 
 		if (startFogValue != 0) {
 			RenderSettings.fogEndDistance = startFogValue;
+			startFogValue = 0;
 		}
 	}
 }
