@@ -92,10 +92,6 @@ public class PlayerStats : MyBehaviour
             {
                 AudioManager.Instance.PlaySFXClip(clipsBlow[Random.Range(0, clipsBlow.Length)]);
             }
-            if (HealthChanged != null)
-            {
-                HealthChanged();
-            }
             health = value;
             if (health <= 0)
             {
@@ -106,6 +102,10 @@ public class PlayerStats : MyBehaviour
             health = Mathf.Clamp(health, 0, 100);
             LowHealthEffect();
             GameUIManager.Instance.HealthLineValue = health / 100f;
+            if (HealthChanged != null)
+            {
+                HealthChanged();
+            }
         }
     }
     public int Hunger
