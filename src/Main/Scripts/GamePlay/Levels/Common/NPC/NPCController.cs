@@ -301,7 +301,7 @@ public class NPCController : MyBehaviour
                     body.useGravity = value;
                 }
             }
-            else
+            else if (value)
             {
                 npcAnimator.Play("Dead");
             }
