@@ -591,7 +591,7 @@ public class ItemsManager : MyBehaviour
 	{
 		for (int i = 0; i < ItemsInInventory.ItemsInBag.Count; i++)
 		{
-			if (ItemsInInventory.ItemsInBag[i].GetComponent<Item>().ID == id && ItemsInInventory.CountInBagSlot[i] >= count)
+			if (ItemsInInventory.ItemsInBag[i].GetComponent<Item>().ID == id && (count -= ItemsInInventory.CountInBagSlot[i]) <= 0)
 				return true;
 		}
 		return false;
