@@ -18,7 +18,7 @@ namespace NuclearSunset.Behaviour
 					{
 						if(HealthRecovery > 0)
 						{
-							return PlayerStats.Instance.Health < 100;
+							return PlayerStats.Instance.Health < 100 || HungryRecovery > 0 && PlayerStats.Instance.Hunger < 100;
 						}
 						else if(HungryRecovery > 0)
 						{
