@@ -101,7 +101,8 @@ public class LightmapBlender : MyBehaviour
 		}
 
 		newTexture.SetPixels(pixels);
-		newTexture.Compress(compress);
+		if (compress)
+			newTexture.Compress(true);
 		newTexture.Apply();
 
 		return newTexture;
