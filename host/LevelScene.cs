@@ -78,9 +78,6 @@ static class LevelScene
 		Set(sound.C<SoundManager>(), "sourceBackgroundEffects", Obj("BackEffects", sound, typeof(AudioSource)).C<AudioSource>());
 		foreach (var field in new[] { "villageTheme", "forestTheme", "swampTheme", "caveTheme", "sawmillTheme" })
 			Set(sound.C<SoundManager>(), field, new AudioClip { name = field, length = 120f });
-		// The level's theme sits in its source, which plays on awake.
-		theme.clip = (AudioClip)Get(sound.C<SoundManager>(), scene == "l1_vilage" ? "villageTheme" : scene == "l2_forest" ? "forestTheme"
-			: scene == "l3_swamp" ? "swampTheme" : scene == "l4_sawmill" ? "sawmillTheme" : "caveTheme");
 		Set(sound.C<SoundManager>(), "backSFX", new[] { new AudioClip { name = "backSFX", length = 4f } });
 
 		Obj("ScreenshotManager", null, typeof(ScreenshotManager));
