@@ -370,8 +370,13 @@ public class InventoryScreen : MyBehaviour
                 descButton1.onClick.RemoveAllListeners();
 
                 int _index = index;
-                descButton1.onClick.AddListener(() => ItemsManager.Instance.DeactivingItem(_index));
-                descButton1.onClick.AddListener(() => AudioManager.Instance.PlayUIClip(clipActionUsualy));
+                descButton1.onClick.AddListener(() =>
+                {
+                    if (!ItemsManager.Instance.DeactivingItem(_index))
+                        ShowNoFreeSpaceMessage();
+                    else
+                        AudioManager.Instance.PlayUIClip(clipActionUsualy);
+                });
             }
         }
 
@@ -475,6 +480,9 @@ public class InventoryScreen : MyBehaviour
     public void ShowInventoryHelp(string content, float time)
     {
         StopAllCoroutines();
+        coroutineTutorialPickAndUse = null;
+        if (Visbily)
+            CheckPickAndUseTutorial();
         StartCoroutine(DoInventoryHelp(content, time));
     }
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using NuclearSunset.Behaviour.Inventory.Types;
 using UnityEngine;
 using Xunit;
@@ -118,6 +119,19 @@ public class ItemsTests : GameTest
 		Run("click ButtonClose");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Contains("[Button] ActionButton: " + T("actionPick"), Run("look " + jacket.name, "screen"));
+	}
+
+	[Fact]
+	public void J15_WithAGamepadTheArrowsInTheActionsListOfAnItemWithoutActionsDoNotHang()
+	{
+		Play(60, "world/main@loc=l2_forest", "behaviour@currentPhase=2", "slots/slot1@id=weapon_pipe", "slots/slot1@st=1", "bag=<item0 id=\"NouseBook\" st=\"1\" c=\"1\"/>");
+		Run("joystick Xbox Controller", "frames 2", "click ButtonInventory", "frames 2", "click Weapon1", "key JoystickButton3", "key JoystickButton3");
+		Assert.Contains("[Button] DescButton1: " + T("inventoryDeactive") + " (tint", Run("screen"));
+		Assert.DoesNotContain("DescButton", Run("click " + Slot("NouseBook"), "screen"));   // a touch on the book: no action for it
+		var arrows = new Thread(() => Run("axis GamepadArrowsVertical 1", "frames 1", "axis GamepadArrowsVertical -1", "frames 1", "axis GamepadArrowsVertical 0", "frames 1"));
+		arrows.IsBackground = true;
+		arrows.Start();
+		Assert.True(arrows.Join(10000));   // up, then down: over no active button, and back
 	}
 
 	[Fact]

@@ -120,6 +120,7 @@ public class PlayerTests : GameTest
 		Assert.Contains("[Image] AccuracyLine fill=0.01", screen);
 		Assert.Contains("[Image] IntervalLine fill=0.02", screen);
 
+		Run("key Escape", "key Escape");   // closed and opened again: the offer still follows the ad
 		Advertisement.TestAdReady = true;
 		Advertisement.TestShowResult = ShowResult.Finished;
 		Run("frames 40");

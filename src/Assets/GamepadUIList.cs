@@ -360,7 +360,7 @@ public class GamepadUIList : MyBehaviour
             {
                 nextButtonX = (short)(targetButtonsGrid.Count - 1);
             }
-            SetButtonFocused(nextButtonX, currentButtonGridY);
+            SetButtonFocused(nextButtonX, (short)Mathf.Min(currentButtonGridY, targetButtonsGrid[nextButtonX].Count - 1));
         }
     }
 
@@ -386,7 +386,7 @@ public class GamepadUIList : MyBehaviour
             {
                 nextButtonX = 0;
             }
-            SetButtonFocused(nextButtonX, currentButtonGridY);
+            SetButtonFocused(nextButtonX, (short)Mathf.Min(currentButtonGridY, targetButtonsGrid[nextButtonX].Count - 1));
         }
     }
 
@@ -453,7 +453,7 @@ public class GamepadUIList : MyBehaviour
             {
                 targetButtonsList[currentButtonIndex].onClick.Invoke();
             }
-            catch
+            catch (System.IndexOutOfRangeException)
             {
                 Debug.LogError("Нет кнопки с таким индексом.");
             }
@@ -464,7 +464,7 @@ public class GamepadUIList : MyBehaviour
             {
                 targetButtonsGrid[currentButtonGridX][currentButtonGridY].onClick.Invoke();
             }
-            catch
+            catch (System.ArgumentOutOfRangeException)
             {
                 Debug.LogError("Нет кнопки с таким индексом.");
             }
@@ -473,7 +473,7 @@ public class GamepadUIList : MyBehaviour
 
     void SetListButtonUpper()
     {
-        if (targetButtonsList.Length == 0)
+        if (targetButtonsList.Length == 0 || !System.Array.Exists(targetButtonsList, button => button.IsActive()))
         {
             return;
         }
@@ -498,7 +498,7 @@ public class GamepadUIList : MyBehaviour
 
     void SetListButtonLower()
     {
-        if (targetButtonsList.Length == 0)
+        if (targetButtonsList.Length == 0 || !System.Array.Exists(targetButtonsList, button => button.IsActive()))
         {
             return;
         }

@@ -127,11 +127,9 @@ public class MoveControl : MyBehaviour
 	/// </summary>
 	private void MovementByArrows()
 	{
-		//Если двигаемся вперед или назад(вычисляется аналогично джойстику)
-		if (MovedFront || MovedBack)
-			MoveController(new Vector2(0, MovedFront ? 1 : -1));
-		if (MovedRight || MovedLeft)
-			MoveController(new Vector2(MovedRight ? 1 : -1, 0));
+		//Если двигаемся вперед, назад или вбок(вычисляется аналогично джойстику, одним шагом за кадр)
+		if (MovedFront || MovedBack || MovedRight || MovedLeft)
+			MoveController(new Vector2(MovedRight ? 1 : MovedLeft ? -1 : 0, MovedFront ? 1 : MovedBack ? -1 : 0).normalized);
 	}
 
 	/// <summary>

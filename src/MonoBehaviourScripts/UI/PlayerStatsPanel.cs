@@ -80,6 +80,7 @@ public class PlayerStatsPanel : MyBehaviour
 	void OnDisable()
 	{
 		GameManager.Instance.FreezeGame = false;
+		coroutineUpdateButtonAdsStatus = null;
 		if (GameSettings.QualityLevel != graphicLevelWhenOpen)
 			GameManager.Instance.UpdateQualityLevel();
 	}

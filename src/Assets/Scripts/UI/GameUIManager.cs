@@ -390,6 +390,9 @@ public class GameUIManager : MyBehaviour {
         if(GameSettings.GamepadEnabled) {
             GamepadUIList gamepadList = loadGameScreen.GetComponent<GamepadUIList>();
             gamepadList.FillButtonsArray(buttonSaves.ToArray());
+            if(coroutineWaitSelectButtonInLoadGameScreen != null) {
+                StopCoroutine(coroutineWaitSelectButtonInLoadGameScreen);
+            }
             coroutineWaitSelectButtonInLoadGameScreen = StartCoroutine(CoroutineWaitSelectButtonInLoadGameScreen());
         }
     }
@@ -429,6 +432,9 @@ public class GameUIManager : MyBehaviour {
 
     public void HideLoadGameScreen() {
         loadGameScreen.SetActive(false);
+        if(coroutineWaitSelectButtonInLoadGameScreen != null) {
+            StopCoroutine(coroutineWaitSelectButtonInLoadGameScreen);
+        }
         GameManager.Instance.FreezeGame = false;
     }
 
@@ -578,7 +584,7 @@ public class GameUIManager : MyBehaviour {
     public bool MarkNotepadButton {
         get {
             int hash = Animator.StringToHash("Mark");
-            return notepadMarkAnimator.GetCurrentAnimatorStateInfo(0).shortNameHash != hash;
+            return notepadMarkAnimator.GetCurrentAnimatorStateInfo(0).shortNameHash == hash;
         }
         set {
             notepadMarkAnimator.Play(value ? "Mark" : "Idle");

@@ -54,6 +54,7 @@ public class MinimapCanvas : MyBehaviour {
             }
         } else {
             targetPicTransform.gameObject.SetActive(false);
+            lastTargetPosition = null;
         }
     }
 }

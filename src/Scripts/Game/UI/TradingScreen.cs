@@ -76,6 +76,7 @@ public class TradingScreen : MyBehaviour
     List<string> notBuyItems;
     List<string> buyListItems;
     DateTime nowAvailableDateBonusUse;
+    Coroutine coroutineHideWarning;
 
     public static TradingScreen Instance { get; private set; }
 
@@ -452,7 +453,9 @@ public class TradingScreen : MyBehaviour
         if (alert.text != text)
         {
             alert.text = text;
-            StartCoroutine(WaitHideWarning());
+            if (coroutineHideWarning != null)
+                StopCoroutine(coroutineHideWarning);
+            coroutineHideWarning = StartCoroutine(WaitHideWarning());
         }
     }
 

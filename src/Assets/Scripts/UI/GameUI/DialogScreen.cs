@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static DialogTypes;
@@ -171,6 +172,7 @@ public class DialogScreen : MyBehaviour
                 playerAnswerButtons[playerAnswerIndex].onClick.AddListener(() => OnAnswerCheck(answer)); // Обработчик нажатия кнопки
                 playerAnswerIndex++;
             }
+            gamepadUIList.FillButtonsArray(playerAnswerButtons.Take(playerAnswerIndex).ToArray());
 
         }
         else
@@ -205,6 +207,7 @@ public class DialogScreen : MyBehaviour
             playerAnswerButtons[playerAnswerIndex].onClick.AddListener(() => OnAnswerCheck(answer)); // Обработчик нажатия кнопки
             playerAnswerIndex++;
         }
+        gamepadUIList.FillButtonsArray(playerAnswerButtons.Take(playerAnswerIndex).ToArray());
     }
 
     /// <summary>
@@ -225,6 +228,7 @@ public class DialogScreen : MyBehaviour
             playerAnswerButtons[playerAnswerIndex].onClick.AddListener(() => OnAnswerCheck(answer)); // Обработчик нажатия кнопки
             playerAnswerIndex++;
         }
+        gamepadUIList.FillButtonsArray(playerAnswerButtons.Take(playerAnswerIndex).ToArray());
     }
 
     /// <summary>
