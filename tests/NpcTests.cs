@@ -85,6 +85,24 @@ public class NpcTests : GameTest
 		StoryManager.Instance.CurrentPhase = Phase.StartGame;
 		Run("frames 2");
 		Assert.Empty(Npcs("npc_monster_wolf"));
+
+		// Spawns still waiting when an excluded phase comes are dropped; the zone spawns again after it.
+		Load("l2_forest", Phase.Planting, "160;0;260");
+		Run("frames 2");
+		StoryManager.Instance.CurrentPhase = Phase.StartGame;
+		StoryManager.Instance.CurrentPhase = Phase.Planting;
+		Run("frames 2760");
+		Assert.Equal(2, Npcs("npc_monster_wolf").Length);
+
+		// A zone lying wholly within 30 m of the player spawns nothing while the player stays (and the game runs on), then spawns once the player is away.
+		Load("l2_forest", Phase.Planting, "220;0;160");
+		UnityEngine.Object.FindObjectOfType<SpawnZone>().transform.localScale = new Vector3(40f, 1f, 40f);
+		var frames = new System.Threading.Thread(() => Run("frames 2760")) { IsBackground = true };
+		frames.Start();
+		Assert.True(frames.Join(TimeSpan.FromMinutes(2)));
+		Assert.Empty(Npcs("npc_monster_wolf"));
+		Run("goto Point1", "frames 5");
+		Assert.Equal(2, Npcs("npc_monster_wolf").Length);
 	}
 
 	[Fact]

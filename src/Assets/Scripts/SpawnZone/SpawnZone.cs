@@ -96,15 +96,8 @@ public class SpawnZone : MyBehaviour {
 
             if (pos == null) {
                 Debug.Log("NavMesh area не обнаружена.");
-            } else {
-                while(Vector3.Distance(player.position, (Vector3)pos) < distanceToPlayerNoSpawn) {
-                    pos = RandomPosition;
-
-                    if (pos == null) {
-                        Debug.Log("NavMesh area не обнаружена.");
-                        break;
-                    }
-                }
+            } else if (Vector3.Distance(player.position, (Vector3)pos) < distanceToPlayerNoSpawn) {
+                pos = null;
             }
 
             return pos;
@@ -156,6 +149,7 @@ public class SpawnZone : MyBehaviour {
         NPCController[] findedInThisArea = allNPCOnSceen.FindAll(npc => npc.SpawnZoneIndex == UniqueAreaIndex).ToArray();
 
         CountAlreadySpawned = 0;
+        countDelayedSpawned = 0;
 
         foreach (NPCController npc in findedInThisArea) {
             Destroy(npc.gameObject);
