@@ -121,6 +121,37 @@ public class QuestTests : GameTest
 		Run("frames 40");
 		Assert.True(Shown("DeadScreen"));
 		Assert.Contains("[Text] DeadReason: " + Help("dead1"), Run("screen"));
+
+		// One gone before the escort: the dogs still come and the group and the player still leave the camp; then the loss ends the game.
+		LoadAt("l1_vilage", "150;50;298", (int)StoryManager.StoryPhase.RetreatOnSwamp, Npc("npc_people_comendant", "150;50;300", "agg=False"));
+		Run("look npc_people_comendant", "click ActionButton", "click Answer1", "click Answer1", "frames 5");
+		UnityEngine.Object.Destroy(GameObject.Find("npc_people_agro_3"));
+		Run("goto npc_people_new_leader", "drag MovementJoystick 0 -60 10", "look npc_people_new_leader", "click ActionButton", "click Answer1", "frames 60");
+		Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<NPCController>().Count(n => n.name == "npc_monster_dog_agro"));
+		Assert.InRange(Vector3.Distance(PlayerStats.Instance.cacheTransform.parent.position, new Vector3(40.3f, 51.16f, 231.93f)), 0f, 1f);
+		Assert.True(Shown("DeadScreen"));
+	}
+
+	// The guards come for the group when the player nears its leader, even with its other members gone.
+	[Fact]
+	public void J29_TheGuardsComeWithTheAgronomistsGone()
+	{
+		LoadAt("l1_vilage", "56;51;260", (int)StoryManager.StoryPhase.WaitSpawnGuardForKillAgro, Npc("npc_people_new_leader", "56;51;229", "agg=False"));
+		Run("goto npc_people_new_leader", "frames 60");
+		Assert.Equal(StoryManager.StoryPhase.ProtectedAgroOnSwamp, StoryManager.Instance.CurrentPhase);
+		Assert.All(WaitSpawnGuardForKillAgro.GuardNames, name => Assert.True(Shown(name)));
+	}
+
+	// After the planting the player is turned to the commandant, also when he comes later than the cave's first frame.
+	[Fact]
+	public void J29_ThePlayerTurnsToACommandantComingLate()
+	{
+		LoadAt("l5_cave", "0;1;0", (int)StoryManager.StoryPhase.CommandantAfterPlanting);
+		Run("frames 30");
+		var commandant = NPCSpawner.Instance.SpawnSingleCharacter("npc_people_comendant", new Vector3(5f, 1f, 0f), Vector3.zero);
+		Run("frames 5");
+		Assert.Equal(90f, PlayerStats.Instance.cacheTransform.parent.eulerAngles.y, 1f);
+		Assert.Equal(2, commandant.GetComponent<PeopleController>().NowDialogPhase);
 	}
 
 	[Fact]

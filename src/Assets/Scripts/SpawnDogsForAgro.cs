@@ -90,7 +90,8 @@ public class SpawnDogsForAgro : MyBehaviour, ILaunchFromDialog
         int i = 0;
         foreach (string npcName in SpawnAgroForSwamp.NpcNames)
         {
-            Transform npcTransform = GameObject.Find(npcName).transform;
+            GameObject npcObject = GameObject.Find(npcName);
+            Transform npcTransform = npcObject != null ? npcObject.transform : null;
 
             if(npcTransform != null)
             {
@@ -114,7 +115,8 @@ public class SpawnDogsForAgro : MyBehaviour, ILaunchFromDialog
         int i = 0;
         foreach (string npcName in SpawnAgroForSwamp.NpcNames)
         {
-            PeopleController npc = GameObject.Find(npcName).GetComponent<PeopleController>();
+            GameObject npcObject = GameObject.Find(npcName);
+            PeopleController npc = npcObject != null ? npcObject.GetComponent<PeopleController>() : null;
 
             if (npc != null)
             {

@@ -25,6 +25,9 @@ public class CommandantAfterPlanting: MyBehaviour {
 	//Поворачиваем игрока лицом к остальным
 	private IEnumerator CoroutineRotatePlayerToCommandant() {
 		yield return new WaitForEndOfFrame();
+		while (GameObject.Find(commandantName) == null) {
+			yield return null;
+		}
 		Quaternion newRotation = Quaternion.LookRotation(GameObject.Find(commandantName).transform.position - GameManager.Instance.cacheTransform.parent.position, Vector3.up);
 		GameManager.Instance.cacheTransform.parent.rotation = Quaternion.Euler(0, newRotation.eulerAngles.y, 0);
 	}

@@ -78,10 +78,10 @@ public class WaitSpawnGuardForKillAgro : MyBehaviour
 
     private void SpawnGuards()
     {
-        var comendantPos =
+        var npcObject =
             GameObject.Find(
-                    SpawnAgroForSwamp.NpcNames[Random.Range(0, SpawnAgroForSwamp.NpcNames.Length)])
-                .transform.position; 
+                    SpawnAgroForSwamp.NpcNames[Random.Range(0, SpawnAgroForSwamp.NpcNames.Length)]);
+        var comendantPos = (npcObject != null ? npcObject : GameObject.Find(EscortAgroToSwamp.NewLeader)).transform.position; 
         var j = 0;
 
         foreach (var member in GuardNames)
