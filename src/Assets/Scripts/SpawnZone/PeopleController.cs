@@ -32,6 +32,10 @@ public class PeopleController : NPCController, IDialog {
         StartCoroutine(CoroutineStepsSound());
 	}
 
+	void OnDestroy () {
+        UIText.Instance.EventUpdateByNewLanguage.RemoveListener(LoadDialogPhrases);
+	}
+
 	void Update () {
         if (Health == 0) {
             if (CurrentState != PeopleState.Dead) {
