@@ -143,7 +143,7 @@ public class SniperController : MyBehaviour {
             return false;
         }
 
-        float ang = cacheTransform.rotation.eulerAngles.y - Quaternion.LookRotation(target.position - cacheTransform.position).eulerAngles.y;
+        float ang = Mathf.DeltaAngle(Quaternion.LookRotation(target.position - cacheTransform.position).eulerAngles.y, cacheTransform.rotation.eulerAngles.y);
 
         return Mathf.Abs(ang) <= attackAngle*0.5f;
     }

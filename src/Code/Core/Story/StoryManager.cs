@@ -459,7 +459,7 @@ public class StoryManager : MyBehaviour
 					afterWolfInForestDead.cacheGameObject.SetActive(true);
 					spawnMonsterInForest.cacheGameObject.SetActive(true);
 					CurrentPhase = StoryPhase.BetweenForestAndCamp;
-					break;
+					return;
 				case StoryPhase.BetweenForestAndCamp:
 					currentPhase = value;
 					startGameBarrier.SetActive(true);

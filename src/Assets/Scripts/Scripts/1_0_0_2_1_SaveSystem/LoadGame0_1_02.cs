@@ -347,13 +347,18 @@ public class LoadGame0_1_02 : MyBehaviour {
 		List<GameObject> itemsList = new List<GameObject> ();
 		if (data != string.Empty) {
 			string[] items = data.Split (';');
-			foreach (string item in items) {
-				string itemId = item.Split (':')[0];
-				string state = item.Split (':')[1];
+			try {
+				foreach (string item in items) {
+					string itemId = item.Split (':')[0];
+					string state = item.Split (':')[1];
 
-				GameObject go = Instantiate (this.GetItemFromResource (itemId));
-				go.GetComponent<Item> ().State = float.Parse (state);
-				itemsList.Add (go);
+					GameObject go = Instantiate (this.GetItemFromResource (itemId));
+					go.GetComponent<Item> ().State = float.Parse (state);
+					itemsList.Add (go);
+				}
+			} catch {
+				itemsList.ForEach (Destroy);
+				throw;
 			}
 		}
 

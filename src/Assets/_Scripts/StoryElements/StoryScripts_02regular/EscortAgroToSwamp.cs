@@ -58,7 +58,7 @@ public class EscortAgroToSwamp : MyBehaviour {
     }
     while (StoryManager.Instance.CurrentPhase == StoryManager.StoryPhase.EscortAgroToSwamp) {
       foreach (var member in members) {
-        if (Vector3.Distance(member.PointToGuardPosition.Value, member.cacheTransform.position) < 1.0f) {
+        if (member != null && Vector3.Distance(member.PointToGuardPosition.Value, member.cacheTransform.position) < 1.0f) {
           SetNewPhase();
         }
       }

@@ -146,7 +146,10 @@ public class NonCombatantController : MyBehaviour, IDialog
             excludedNowPoints.Add(nowPointIndex);
             nowPointIndex++;
         }
-        excludedNowPoints.Remove(currentPointIndex);
+        if (excludedNowPoints.Count > 1)
+        {
+            excludedNowPoints.Remove(currentPointIndex);
+        }
 
         currentPointIndex = excludedNowPoints[Random.Range(0, excludedNowPoints.Count)];
 

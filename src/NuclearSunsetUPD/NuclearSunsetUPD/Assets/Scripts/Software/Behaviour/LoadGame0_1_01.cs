@@ -220,15 +220,23 @@ public class LoadGame0_1_01 : MyBehaviour
         List<GameObject> items = new List<GameObject>();
         if (data != string.Empty)
         {
-            foreach (string itemStr in data.Split(';'))
+            try
             {
-                string id = itemStr.Split(':')[0];
-                string state = itemStr.Split(':')[1];
+                foreach (string itemStr in data.Split(';'))
+                {
+                    string id = itemStr.Split(':')[0];
+                    string state = itemStr.Split(':')[1];
 
-                GameObject obj = Instantiate(GetItemFromResource(id));
-                obj.GetComponent<Item>().State = float.Parse(state);
+                    GameObject obj = Instantiate(GetItemFromResource(id));
+                    obj.GetComponent<Item>().State = float.Parse(state);
 
-                items.Add(obj);
+                    items.Add(obj);
+                }
+            }
+            catch
+            {
+                items.ForEach(Destroy);
+                throw;
             }
         }
         return items;
