@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 public class SpawnZone : MyBehaviour {
     const float distanceToPlayerNoSpawn = 30;
+    const int maxSamplesNoSpawn = 100;
     const float delayBetweenSpawn = 45;
 
     public int UniqueAreaIndex;
@@ -96,8 +97,20 @@ public class SpawnZone : MyBehaviour {
 
             if (pos == null) {
                 Debug.Log("NavMesh area не обнаружена.");
-            } else if (Vector3.Distance(player.position, (Vector3)pos) < distanceToPlayerNoSpawn) {
-                pos = null;
+            } else {
+                int samples = 0;
+                while(Vector3.Distance(player.position, (Vector3)pos) < distanceToPlayerNoSpawn) {
+                    // Зона может целиком лежать ближе distanceToPlayerNoSpawn к игроку: в этом кадре точки нет, спавн попробует в следующем
+                    if (++samples > maxSamplesNoSpawn) {
+                        return null;
+                    }
+                    pos = RandomPosition;
+
+                    if (pos == null) {
+                        Debug.Log("NavMesh area не обнаружена.");
+                        break;
+                    }
+                }
             }
 
             return pos;
