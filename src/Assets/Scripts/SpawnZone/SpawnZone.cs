@@ -45,9 +45,9 @@ public class SpawnZone : MyBehaviour {
     void CheckUnique () {
         List<SpawnZone> allSpawnZonesOnScene = new List<SpawnZone>(FindObjectsOfType<SpawnZone>());
 
-        List<SpawnZone> booldSameIndexZones = allSpawnZonesOnScene.FindAll(nowZone => nowZone.UniqueAreaIndex == UniqueAreaIndex);
+        List<SpawnZone> sameIndexZones = allSpawnZonesOnScene.FindAll(nowZone => nowZone.UniqueAreaIndex == UniqueAreaIndex);
 
-        if (booldSameIndexZones.Count > 1) {
+        if (sameIndexZones.Count > 1) {
             Debug.LogError("На данной сцене обнаружены зоны спавна с таким же индексом. Возможны проблемы с загрузкой НПС с файла сохраненения.");
         }
     }
@@ -125,7 +125,7 @@ public class SpawnZone : MyBehaviour {
 
             NavMeshHit hit;
 
-            if (NavMesh.SamplePosition(randomPos, out hit, Mathf.Infinity, -1)) {
+            if (NavMesh.SamplePosition(randomPos, out hit, Mathf.Infinity, NavMesh.AllAreas)) {
                 return hit.position;
             } 
 
