@@ -74,7 +74,7 @@ public class NonCombatantController : MyBehaviour, IDialog
             currentPointIndex = Random.Range(0, points.Length);
         }
 
-        StartCoroutine(gotPoint ? (IEnumerator)WaitEndActionOnPoint() : (IEnumerator)WaitGetPoint());
+        StartCoroutine(gotPoint ? WaitEndActionOnPoint() : WaitGetPoint());
 
         if (gotPoint)
         {
