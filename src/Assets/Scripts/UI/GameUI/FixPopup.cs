@@ -48,8 +48,8 @@ public class FixPopup : MyBehaviour
         // Второй слот
         if (ItemsManager.Instance.ItemsInInventory.ItemInSlot2 != null)
         {
-            Item itemInFirstSlot = ItemsManager.Instance.ItemsInInventory.ItemInSlot2.GetComponent<Item>();
-            itemsForFix[1].GetComponent<Button>().onClick.AddListener(() => SelectItem(itemInFirstSlot));
+            Item itemInSecondSlot = ItemsManager.Instance.ItemsInInventory.ItemInSlot2.GetComponent<Item>();
+            itemsForFix[1].GetComponent<Button>().onClick.AddListener(() => SelectItem(itemInSecondSlot));
             itemsForFix[1].Find("Icon").GetComponent<Image>().enabled = true;
             itemsForFix[1].Find("Icon").GetComponent<Image>().sprite = ItemsManager.Instance.ItemsInInventory.ItemInSlot2.GetComponent<Item>().Icon;
         }
@@ -57,8 +57,8 @@ public class FixPopup : MyBehaviour
         // Комбез
         if (ItemsManager.Instance.ItemsInInventory.Outfit != null)
         {
-            Item itemInFirstSlot = ItemsManager.Instance.ItemsInInventory.Outfit.GetComponent<Item>();
-            itemsForFix[2].GetComponent<Button>().onClick.AddListener(() => SelectItem(itemInFirstSlot));
+            Item outfitItem = ItemsManager.Instance.ItemsInInventory.Outfit.GetComponent<Item>();
+            itemsForFix[2].GetComponent<Button>().onClick.AddListener(() => SelectItem(outfitItem));
             itemsForFix[2].Find("Icon").GetComponent<Image>().enabled = true;
             itemsForFix[2].Find("Icon").GetComponent<Image>().sprite = ItemsManager.Instance.ItemsInInventory.Outfit.GetComponent<Item>().Icon;
         }
