@@ -64,9 +64,9 @@ public class BigMapPopup : MyBehaviour
             // Делаем объект видимым
             targetPicTransform.gameObject.SetActive(true);
             // Получаем координаты цели
-            Vector2 newPlayerPicPosition = new Vector2(minimapTransform.sizeDelta.x * targetPositionPercent.Value.x - 1, minimapTransform.sizeDelta.y * targetPositionPercent.Value.y - 1);
+            Vector2 newTargetPicPosition = new Vector2(minimapTransform.sizeDelta.x * targetPositionPercent.Value.x - 1, minimapTransform.sizeDelta.y * targetPositionPercent.Value.y - 1);
             // Устанавливаем позицию
-            this.targetPicTransform.anchoredPosition = newPlayerPicPosition;
+            this.targetPicTransform.anchoredPosition = newTargetPicPosition;
         }
         // Нужно спрятать иконку
         else
