@@ -74,7 +74,7 @@ public static class GameSettings
 			// Перезагружаем все тексты под новый язык
 			if (ItemsText.Instance != null) ItemsText.Instance.FillDictionary();
 			if (HelpText.Instance != null) HelpText.Instance.FillDictionary();
-			if (NamesText.Instance != null) NamesText.Instance.FillNotepad();
+			if (NamesText.Instance != null) NamesText.Instance.FillDictionary();
 			if (LocalizationSavesNames.Instance != null) LocalizationSavesNames.Instance.FillDictionary();
 			if (NotepadText.Instance != null) NotepadText.Instance.FillNotepad();
 			if (UIText.Instance != null) UIText.Instance.FillDictionary(true);

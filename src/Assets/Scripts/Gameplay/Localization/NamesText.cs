@@ -10,11 +10,11 @@ public class NamesText : MyBehaviour
 
 	void Awake()
 	{
-		FillNotepad();
+		FillDictionary();
 		Instance = this;
 	}
 
-	public void FillNotepad()
+	public void FillDictionary()
 	{
 		var xmlString = Resources.Load<TextAsset>("Localization/Names" + GameSettings.LanguagePrefix).text;
 		textForCurrentLanguage = new Dictionary<string, string>();
