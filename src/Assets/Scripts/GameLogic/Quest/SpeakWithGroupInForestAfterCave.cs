@@ -30,16 +30,16 @@ public class SpeakWithGroupInForestAfterCave : MyBehaviour
     {
         yield return new WaitForEndOfFrame();
 
-        var comendantObject = GameObject.Find("npc_people_forest_after_cave_soldier_1");
-        MinimapManager.Instance.SetNewTarget(comendantObject.transform.position);
-        comendantObject.GetComponent<PeopleController>().NowDialogPhase = 0;
+        var soldierObject = GameObject.Find("npc_people_forest_after_cave_soldier_1");
+        MinimapManager.Instance.SetNewTarget(soldierObject.transform.position);
+        soldierObject.GetComponent<PeopleController>().NowDialogPhase = 0;
     }
 
     private IEnumerator RemoveAllAnimals()
     {
         yield return new WaitForEndOfFrame();
-        var allAnimalspubs = FindObjectsOfType<MonsterController>();
-        foreach (var nowMonster in allAnimalspubs)
+        var allAnimals = FindObjectsOfType<MonsterController>();
+        foreach (var nowMonster in allAnimals)
         {
             Destroy(nowMonster.cacheGameObject);
         }
