@@ -76,8 +76,8 @@ public class PickMedAndPipe : MyBehaviour
         yield return new WaitForEndOfFrame();
         AnimatorStateInfo info;
         info = animationCamera.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
-        int nowClipName = Animator.StringToHash("WakeUp");
-        while (info.shortNameHash == nowClipName)
+        int wakeUpClipHash = Animator.StringToHash("WakeUp");
+        while (info.shortNameHash == wakeUpClipHash)
         {
             info = animationCamera.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
             yield return null;
