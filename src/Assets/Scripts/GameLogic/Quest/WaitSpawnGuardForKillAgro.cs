@@ -57,12 +57,12 @@ public class WaitSpawnGuardForKillAgro : MyBehaviour
     {
         yield return new WaitForEndOfFrame();
 
-        var newLeaderName = GameObject.Find(EscortAgroToSwamp.NewLeader).transform;
+        var newLeaderTransform = GameObject.Find(EscortAgroToSwamp.NewLeader).transform;
         var playerTransform = GameManager.Instance.cacheTransform.parent;
 
         while (StoryManager.Instance.CurrentPhase == StoryManager.StoryPhase.WaitSpawnGuardForKillAgro)
         {
-            if (Vector3.Distance(playerTransform.position, newLeaderName.position) <= distToSpawn)
+            if (Vector3.Distance(playerTransform.position, newLeaderTransform.position) <= distToSpawn)
             {
                 SpawnGuards();
                 break;
@@ -81,13 +81,13 @@ public class WaitSpawnGuardForKillAgro : MyBehaviour
         var npcObject =
             GameObject.Find(
                     SpawnAgroForSwamp.NpcNames[Random.Range(0, SpawnAgroForSwamp.NpcNames.Length)]);
-        var comendantPos = (npcObject != null ? npcObject : GameObject.Find(EscortAgroToSwamp.NewLeader)).transform.position; 
+        var guardTargetPos = (npcObject != null ? npcObject : GameObject.Find(EscortAgroToSwamp.NewLeader)).transform.position; 
         var j = 0;
 
         foreach (var member in GuardNames)
         {
             NPCSpawner.Instance.SpawnSingleCharacter(member, positions[j], Vector3.zero,
-                null, new System.DateTime(), PeopleController.PeopleState.Guarding, comendantPos,
+                null, new System.DateTime(), PeopleController.PeopleState.Guarding, guardTargetPos,
                 Quaternion.Euler(Vector3.zero));
             j++;
         }
