@@ -26,9 +26,9 @@ public class FightWithSwampPeoplesInForest : MyBehaviour {
   private List<Transform> GetAliveEnemies() {
     List<PeopleController> enemies = new List<PeopleController>();
     foreach(var enemyID in SpawnEnemyAndSetTarget.EnemiesID) {
-      var gameObject = GameObject.Find(enemyID);
-      if (gameObject != null) {
-        enemies.Add(gameObject.GetComponent<PeopleController>());
+      var enemyObject = GameObject.Find(enemyID);
+      if (enemyObject != null) {
+        enemies.Add(enemyObject.GetComponent<PeopleController>());
       }
     }
     enemies = enemies.FindAll(people => people.Health > 0);
@@ -51,9 +51,9 @@ public class FightWithSwampPeoplesInForest : MyBehaviour {
     GameObject.Find(SpawnEnemyAndSetTarget.WoundedID).GetComponent<PeopleController>().NowDialogPhase = 1;
     List<PeopleController> friends = new List<PeopleController>();
     foreach (var friendID in SpawnGroupInForestAfterCave.NpcFriendsNames) {
-      var gameObject = GameObject.Find(friendID);
-      if (gameObject != null) {
-        gameObject.GetComponent<PeopleController>().NowDialogPhase = 2;
+      var friendObject = GameObject.Find(friendID);
+      if (friendObject != null) {
+        friendObject.GetComponent<PeopleController>().NowDialogPhase = 2;
       }
     }
     StoryManager.Instance.CurrentPhase = StoryManager.StoryPhase.SpeakWithWoundedInForest;
