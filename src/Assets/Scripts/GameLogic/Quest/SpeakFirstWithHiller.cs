@@ -4,9 +4,9 @@ using UnityEngine;
 
 public class SpeakFirstWithHiller : MyBehaviour
 {
-    new Vector3 targetCave = new Vector3(-15.60f, 2.13f, 3.58f);
-    new Vector3 targetForest = new Vector3(127.92f, 0f, 320.40f);
-    new Vector3 targetSawmill = new Vector3(63.84f, 102.05f, 165.69f);
+    private Vector3 targetCave = new Vector3(-15.60f, 2.13f, 3.58f);
+    private Vector3 targetForest = new Vector3(127.92f, 0f, 320.40f);
+    private Vector3 targetSawmill = new Vector3(63.84f, 102.05f, 165.69f);
 
     private void Start()
     {
