@@ -49,7 +49,6 @@ public class FightWithSwampPeoplesInForest : MyBehaviour {
 
   private void SetNewPhase() {
     GameObject.Find(SpawnEnemyAndSetTarget.WoundedID).GetComponent<PeopleController>().NowDialogPhase = 1;
-    List<PeopleController> friends = new List<PeopleController>();
     foreach (var friendID in SpawnGroupInForestAfterCave.NpcFriendsNames) {
       var friendObject = GameObject.Find(friendID);
       if (friendObject != null) {
