@@ -2,7 +2,7 @@ using UnityEngine;
 
 public interface IMovementController
 {
-Vector2 GetNormalizedPosition();
+    Vector2 GetNormalizedPosition();
 
-bool IsUsingNow();
+    bool IsUsingNow();
 }
