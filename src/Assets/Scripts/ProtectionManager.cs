@@ -37,13 +37,13 @@ public static class ProtectionManager {
 		return decrypted;
 	}
 
-	private static byte[] Encrypt(byte[] key, string value){
+	private static byte[] Encrypt(byte[] data, string password){
 		SymmetricAlgorithm algorithm = Rijndael.Create();
 		ICryptoTransform transform = algorithm.CreateEncryptor(
-			new PasswordDeriveBytes(value,null).GetBytes(16), new byte[16]);
+			new PasswordDeriveBytes(password,null).GetBytes(16), new byte[16]);
 		MemoryStream buffer = new MemoryStream();
 		CryptoStream stream = new CryptoStream(buffer,transform,CryptoStreamMode.Write);
-		stream.Write(key,0,key.Length);
+		stream.Write(data,0,data.Length);
 		stream.FlushFinalBlock();
 		byte[] encrypted = buffer.ToArray();
 		buffer.Close();
@@ -54,11 +54,11 @@ public static class ProtectionManager {
 		return encrypted;
 	}
 	
-	private static CryptoStream InternalDecrypt(byte[] key, string value){ 
+	private static CryptoStream InternalDecrypt(byte[] data, string password){ 
 		SymmetricAlgorithm algorithm = Rijndael.Create();
 		ICryptoTransform transform = algorithm.CreateDecryptor(
-			new PasswordDeriveBytes(value,null).GetBytes(16), new byte[16]);
-		MemoryStream buffer = new MemoryStream(key);
+			new PasswordDeriveBytes(password,null).GetBytes(16), new byte[16]);
+		MemoryStream buffer = new MemoryStream(data);
 		 return new CryptoStream(buffer,transform,CryptoStreamMode.Read); 
 	}
 }
