@@ -119,8 +119,8 @@ public class ItemsManager : MyBehaviour
 		//Доступно к удалению только из котомки и из пояса
 		switch (type)
 		{
-			case SelectedType.Bag: AddToDropedShowOnScene(ItemsInInventory.ItemsInBag[index], ItemsInInventory.ItemsInBag[index].GetComponent<NuclearSunset.Behaviour.Inventory.Types.Item>().State, dropPos, Vector3.zero, true); break;
-			case SelectedType.Belt: AddToDropedShowOnScene(ItemsInInventory.ItemsOnBelt[index], ItemsInInventory.ItemsOnBelt[index].GetComponent<NuclearSunset.Behaviour.Inventory.Types.Item>().State, dropPos, Vector3.zero, true); break;
+			case SelectedType.Bag: AddToDropedShowOnScene(ItemsInInventory.ItemsInBag[index], ItemsInInventory.ItemsInBag[index].GetComponent<Item>().State, dropPos, Vector3.zero, true); break;
+			case SelectedType.Belt: AddToDropedShowOnScene(ItemsInInventory.ItemsOnBelt[index], ItemsInInventory.ItemsOnBelt[index].GetComponent<Item>().State, dropPos, Vector3.zero, true); break;
 			case SelectedType.Slot: DropFromSlot(index); break;
 		}
 
@@ -141,7 +141,7 @@ public class ItemsManager : MyBehaviour
 			//Выброс куртки
 			case 0:
 				{
-					AddToDropedShowOnScene(ItemsInInventory.Outfit, ItemsInInventory.Outfit.GetComponent<NuclearSunset.Behaviour.Inventory.Types.Item>().State, dropPos, Vector3.zero, true);
+					AddToDropedShowOnScene(ItemsInInventory.Outfit, ItemsInInventory.Outfit.GetComponent<Item>().State, dropPos, Vector3.zero, true);
 				}
 				break;
 			//Удаление первого предмета в слоте
@@ -180,8 +180,8 @@ public class ItemsManager : MyBehaviour
 	public void AddToDropedShowOnScene(GameObject dropedItem, float state, Vector3 pos, Vector3 rot, bool dropedByPlayer)
 	{
 		//Создание объекта выброшенного предмета
-		Transform newDroped = (Transform)Instantiate(dropedItem.transform);
-		newDroped.parent = (Transform)GameObject.Find("ItemsCollection").transform;
+		Transform newDroped = Instantiate(dropedItem.transform);
+		newDroped.parent = GameObject.Find("ItemsCollection").transform;
 		newDroped.GetComponent<Item>().State = state;
 		newDroped.GetComponentInChildren<Renderer>().enabled = true;
 		newDroped.GetComponent<Collider>().enabled = true;
@@ -297,7 +297,7 @@ public class ItemsManager : MyBehaviour
 			throw new ArgumentException("Предмет не должен создаваться для той же сцены, на которой сейчас находится игрок. Необходимо использовать AddToDropedShowOnScene.");
 
 		//Создаем новый объект предмета по имени его префаба
-		Item newItem = (Item)Instantiate(Resources.Load<Item>("Items/" + itemPrefabName));
+		Item newItem = Instantiate(Resources.Load<Item>("Items/" + itemPrefabName));
 		//Внутреннее имя предмета - уникальный ID объекта
 		newItem.name = "continues_" + newItem.ID;
 		//Перемещаем объект в групповую папку предметов
@@ -339,7 +339,7 @@ public class ItemsManager : MyBehaviour
 				{
 					AudioManager.Instance.PlayUIClip(clipOutfit);
 					//Добавляем в слот куртки такую же, как предмет котомки с соответ. индексом
-					ItemsInInventory.Outfit = (GameObject)Instantiate(ItemsInInventory.ItemsInBag[index]);
+					ItemsInInventory.Outfit = Instantiate(ItemsInInventory.ItemsInBag[index]);
 					ItemsInInventory.Outfit.transform.parent = GameObject.Find("ItemsCollection").transform;
 					//Удаляем из котомки
 					RemoveFromInventory(SelectedType.Bag, index);
@@ -353,7 +353,7 @@ public class ItemsManager : MyBehaviour
 				{
 					AudioManager.Instance.PlayUIClip(clipOutfit);
 					//Добавляем в слот куртки такую же, как предмет котомки с соответ. индексом
-					ItemsInInventory.Outfit = (GameObject)Instantiate(ItemsInInventory.ItemsInBag[index]);
+					ItemsInInventory.Outfit = Instantiate(ItemsInInventory.ItemsInBag[index]);
 					ItemsInInventory.Outfit.transform.parent = GameObject.Find("ItemsCollection").transform;
 					//Удаляем из котомки
 					RemoveFromInventory(SelectedType.Bag, index);
@@ -372,7 +372,7 @@ public class ItemsManager : MyBehaviour
 					//Воспроизводим звук перемещения по котомке
 					AudioManager.Instance.PlayUIClip(clipMoveToSlot);
 					//Добавляем в первый слот предмет
-					ItemsInInventory.ItemInSlot1 = (GameObject)Instantiate(ItemsInInventory.ItemsInBag[index]);
+					ItemsInInventory.ItemInSlot1 = Instantiate(ItemsInInventory.ItemsInBag[index]);
 					ItemsInInventory.ItemInSlot1.transform.parent = GameObject.Find("ItemsCollection").transform;
 					//Удаляем из котомки
 					RemoveFromInventory(SelectedType.Bag, index);
@@ -389,7 +389,7 @@ public class ItemsManager : MyBehaviour
 					//Воспроизводим звук перемещения по котомке
 					AudioManager.Instance.PlayUIClip(clipMoveToSlot);
 					//Добавляем в первый слот предмет
-					ItemsInInventory.ItemInSlot1 = (GameObject)Instantiate(ItemsInInventory.ItemsInBag[index]);
+					ItemsInInventory.ItemInSlot1 = Instantiate(ItemsInInventory.ItemsInBag[index]);
 					ItemsInInventory.ItemInSlot1.transform.parent = GameObject.Find("ItemsCollection").transform;
 					//Удаляем из котомки
 					RemoveFromInventory(SelectedType.Bag, index);
@@ -411,7 +411,7 @@ public class ItemsManager : MyBehaviour
 					//Воспроизводим звук перемещения по котомке
 					AudioManager.Instance.PlayUIClip(clipMoveToSlot);
 					//Добавляем во второй слот предмет
-					ItemsInInventory.ItemInSlot2 = (GameObject)Instantiate(ItemsInInventory.ItemsInBag[index]);
+					ItemsInInventory.ItemInSlot2 = Instantiate(ItemsInInventory.ItemsInBag[index]);
 					ItemsInInventory.ItemInSlot2.transform.parent = GameObject.Find("ItemsCollection").transform;
 					//Удаляем из котомки
 					RemoveFromInventory(SelectedType.Bag, index);
@@ -428,7 +428,7 @@ public class ItemsManager : MyBehaviour
 					//Воспроизводим звук перемещения по котомке
 					AudioManager.Instance.PlayUIClip(clipMoveToSlot);
 					//Добавляем во второй слот предмет
-					ItemsInInventory.ItemInSlot2 = (GameObject)Instantiate(ItemsInInventory.ItemsInBag[index]);
+					ItemsInInventory.ItemInSlot2 = Instantiate(ItemsInInventory.ItemsInBag[index]);
 					ItemsInInventory.ItemInSlot2.transform.parent = GameObject.Find("ItemsCollection").transform;
 					//Удаляем из котомки
 					RemoveFromInventory(SelectedType.Bag, index);
@@ -552,7 +552,7 @@ public class ItemsManager : MyBehaviour
 			if (ItemsInInventory.ItemsInBag.Count == index)
 			{
 				//Создание экземпляра предмета
-			GameObject addItem = (GameObject)Instantiate(movedItem);
+			GameObject addItem = Instantiate(movedItem);
 			addItem.GetComponent<Collider>().enabled = false;
 			addItem.GetComponentInChildren<Renderer>().enabled = false;
 			addItem.transform.parent = GameObject.Find("ItemsCollection").transform;
@@ -678,7 +678,7 @@ public class ItemsManager : MyBehaviour
 		if (index != -1)
 		{
 			//Создание экземпляра предмета
-			GameObject addItem = (GameObject)Instantiate(movedItem);
+			GameObject addItem = Instantiate(movedItem);
 			addItem.GetComponent<Item>().State = 1;
 			addItem.GetComponent<Collider>().enabled = false;
 			addItem.GetComponentInChildren<Renderer>().enabled = false;
