@@ -37,7 +37,7 @@ public class ItemsManager : MyBehaviour
 	/// <summary>
 	/// Хэш-таблица хранит информацию о том, сколько было создано предметов определенного типа(тип - уникальный идентефикатор)
 	/// </summary>
-	private static Dictionary<string, int> hn;
+	private static Dictionary<string, int> createdItemsCount;
 
 	private List<Item> continueItemOnVilage = new List<Item>();
 	private List<Item> continueItemOnForest = new List<Item>();
