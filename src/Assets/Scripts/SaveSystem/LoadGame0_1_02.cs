@@ -216,9 +216,9 @@ public class LoadGame0_1_02 : MyBehaviour {
 
 	private void SpawnNPC () {
 		var npcObjects = FindObjectsOfType<NPCController> ();
-		foreach (var item in npcObjects)
+		foreach (var npc in npcObjects)
 		{
-			Destroy (item.gameObject);
+			Destroy (npc.gameObject);
 		}
 
 		string xmlContent;
@@ -376,7 +376,7 @@ public class LoadGame0_1_02 : MyBehaviour {
 		XmlNode sceneNode = doc.SelectSingleNode ("section/nonCombatants/" + SceneManager.GetActiveScene ().name);
 		if (sceneNode != null) {
 			foreach (XmlNode npcNode in sceneNode.ChildNodes) {
-				GameObject go = (GameObject)Instantiate (Resources.Load<GameObject>("NonCombatants/" + npcNode.Attributes ["name"].Value));
+				GameObject go = Instantiate (Resources.Load<GameObject>("NonCombatants/" + npcNode.Attributes ["name"].Value));
 				go.name = npcNode.Attributes ["name"].Value;
 				NonCombatantController npc = go.GetComponentInChildren<NonCombatantController> ();
 				npc.cacheTransform.position = TypeConverter.StringToVector3 (npcNode.Attributes ["pos"].Value);
