@@ -387,9 +387,9 @@ public class SaveGameManager : MyBehaviour
         var attrBufferPlayerParamsMainHealth = currentSaveXML.CreateAttribute("health");
         attrBufferPlayerParamsMainHealth.Value = PlayerStats.Instance.Health.ToString();
         nodePPlayerParamsMain.Attributes.Append(attrBufferPlayerParamsMainHealth);
-        var attrBufferPlayerParamsMainPoisoned = currentSaveXML.CreateAttribute("hunger");
-        attrBufferPlayerParamsMainPoisoned.Value = PlayerStats.Instance.Hunger.ToString();
-        nodePPlayerParamsMain.Attributes.Append(attrBufferPlayerParamsMainPoisoned);
+        var attrBufferPlayerParamsMainHunger = currentSaveXML.CreateAttribute("hunger");
+        attrBufferPlayerParamsMainHunger.Value = PlayerStats.Instance.Hunger.ToString();
+        nodePPlayerParamsMain.Attributes.Append(attrBufferPlayerParamsMainHunger);
         var attrBufferPlayerParamsMainLvlKey = currentSaveXML.CreateAttribute("level");
         attrBufferPlayerParamsMainLvlKey.Value = PlayerStats.Instance.Level.ToString();
         nodePPlayerParamsMain.Attributes.Append(attrBufferPlayerParamsMainLvlKey);
@@ -557,9 +557,9 @@ public class SaveGameManager : MyBehaviour
 
                 if (npc.Health == 0)
                 {
-                    XmlAttribute dialogPhase = locationNPCNode.OwnerDocument.CreateAttribute("timeDead");
-                    dialogPhase.Value = npc.TimeOfDead.ToString("MM/dd/yyyy HH:mm:ss");
-                    component.Attributes.Append(dialogPhase);
+                    XmlAttribute npcTimeDead = locationNPCNode.OwnerDocument.CreateAttribute("timeDead");
+                    npcTimeDead.Value = npc.TimeOfDead.ToString("MM/dd/yyyy HH:mm:ss");
+                    component.Attributes.Append(npcTimeDead);
                 }
                 locationNPCNode.AppendChild(component);
             }
@@ -645,9 +645,9 @@ public class SaveGameManager : MyBehaviour
 
             if (npc.Health == 0)
             {
-                XmlAttribute dialogPhase = currentSaveXML.CreateAttribute("timeDead");
-                dialogPhase.Value = npc.TimeOfDead.ToString("MM/dd/yyyy HH:mm:ss");
-                component.Attributes.Append(dialogPhase);
+                XmlAttribute npcTimeDead = currentSaveXML.CreateAttribute("timeDead");
+                npcTimeDead.Value = npc.TimeOfDead.ToString("MM/dd/yyyy HH:mm:ss");
+                component.Attributes.Append(npcTimeDead);
             }
             nodeLocationNPC.AppendChild(component);
             i++;
@@ -682,9 +682,9 @@ public class SaveGameManager : MyBehaviour
             got.Value = gotPoint.ToString();
             component.Attributes.Append(got);
 
-            XmlAttribute inxdex = currentSaveXML.CreateAttribute("index");
-            inxdex.Value = currentPointIndex.ToString();
-            component.Attributes.Append(inxdex);
+            XmlAttribute index = currentSaveXML.CreateAttribute("index");
+            index.Value = currentPointIndex.ToString();
+            component.Attributes.Append(index);
 
             XmlAttribute date = currentSaveXML.CreateAttribute("date");
             date.Value = endPointDate.ToString("MM/dd/yyyy HH:mm:ss");
