@@ -12,8 +12,6 @@ public class RayCastManager : MyBehaviour
 
     private bool? endFocus;
 
-    private static Dictionary<string, int> ho;
-
     private void Start()
     {
         layerMask = LayerMask.GetMask("Plant", "Items", "NPC", "EnemyRagdoll", "NonCombatant");
