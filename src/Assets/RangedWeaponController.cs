@@ -96,9 +96,9 @@ public class RangedWeaponController : MyBehaviour
 
         AudioManager.Instance.PlaySFXClip(WeaponController.Instance.RandomAttackClip);
 
-        float experiencePercent = WeaponController.Instance.DeviationAngle * ((100 - PlayerStats.Instance.Accuracy) / 100f);
-        float angleHorizontal = UnityEngine.Random.Range(-experiencePercent, experiencePercent);
-        float angleVertical = UnityEngine.Random.Range(-experiencePercent, experiencePercent);
+        float maxDeviationAngle = WeaponController.Instance.DeviationAngle * ((100 - PlayerStats.Instance.Accuracy) / 100f);
+        float angleHorizontal = UnityEngine.Random.Range(-maxDeviationAngle, maxDeviationAngle);
+        float angleVertical = UnityEngine.Random.Range(-maxDeviationAngle, maxDeviationAngle);
         startPivot.localRotation = Quaternion.Euler(new Vector3(angleHorizontal, angleVertical, 0f));
         Transform bullet = Instantiate<Transform>(bulletPrefab);
         bullet.GetComponent<PlayerBullet>().Damage = WeaponController.Instance.Damage;
@@ -126,8 +126,8 @@ public class RangedWeaponController : MyBehaviour
             fixingBreak = true;
             animatorIdle.Play("Fix");
             yield return new WaitForEndOfFrame();
-            int name = Animator.StringToHash("Fix");
-            while (animatorIdle.GetCurrentAnimatorStateInfo(0).shortNameHash == name)
+            int fixStateHash = Animator.StringToHash("Fix");
+            while (animatorIdle.GetCurrentAnimatorStateInfo(0).shortNameHash == fixStateHash)
             {
                 yield return new WaitForEndOfFrame();
             }
