@@ -100,7 +100,7 @@ static class LevelScene
 		controller.height = 1.8f;
 		controller.radius = 0.4f;
 		var cam = l.Camera = Obj("Main Camera", player, typeof(Camera), GameManagerType, typeof(PlayerStats), typeof(SaveGameManager),
-			typeof(ItemsManager), typeof(WeaponController), typeof(RayCastManager), typeof(GamepadControll), typeof(MoveControl)).Tag("MainCamera");
+			typeof(ItemsManager), typeof(WeaponController), typeof(RayCastManager), typeof(GamepadController), typeof(MoveControl)).Tag("MainCamera");
 		cam.transform.localPosition = new Vector3(0f, 0.7f, 0f);
 		cam.Anim("Walk", "Walk:0.6>Walk");
 		Set(cam.GetComponent(GameManagerType), "mainCamera", cam.C<Camera>());
@@ -570,7 +570,7 @@ static class LevelScene
 		Set(progress.C<LoadLevelProgress>(), "pbValue", Img("ProgressBar", progressScreen, 0f));
 		Set(gui, "screenLoadLevelProgress", progressScreen);
 
-		var gamepad = l.Camera.C<GamepadControll>();
+		var gamepad = l.Camera.C<GamepadController>();
 		Set(gamepad, "actionButton", Get(gui, "actionButton"));
 		Set(gamepad, "sleepButton", Get(gui, "sleepButton"));
 		Set(gamepad, "bigMapPopup", bigMap);

@@ -36,7 +36,7 @@ public class MoveControl : MyBehaviour
 	private Transform movedTransform;
 	private Animator cameraAnimator;
 	private IMovementController rotationController;
-	private GamepadControll gamepadMovement;
+	private GamepadController gamepadMovement;
 	private float controllsSensetivity;
 	private float moveSpeed;
 
@@ -49,7 +49,7 @@ public class MoveControl : MyBehaviour
 	{
 		movedTransform = movedCharacterController.transform;
 		cameraAnimator = rotatedCamera.GetComponent<Animator>();
-		gamepadMovement = GetComponent<GamepadControll>();
+		gamepadMovement = GetComponent<GamepadController>();
 		//Получение краевого значения border угла
 		minCameraAngleOffset = 360 - MaxCameraAngleOffset;
 		UpdateSensetivity();

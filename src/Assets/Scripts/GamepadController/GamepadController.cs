@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class GamepadControll : MyBehaviour {
+public class GamepadController : MyBehaviour {
     [SerializeField] GameObject actionButton;
     [SerializeField] GameObject sleepButton;
     [SerializeField] BigMapPopup bigMapPopup;

@@ -48,7 +48,7 @@ public class MainMenuManager : MyBehaviour {
 
     IEnumerator CoroutineChangeGamepadEnabled() {
         while (true) {
-            GameSettings.GamepadEnabled = GamepadControll.IsConnected;
+            GameSettings.GamepadEnabled = GamepadController.IsConnected;
 
             yield return new WaitForSecondsRealtime(1f);
         }
