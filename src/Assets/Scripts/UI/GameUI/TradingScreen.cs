@@ -506,15 +506,15 @@ public class TradingScreen : MyBehaviour
     {
         get
         {
-            TimeSpan elapsed = this.nowAvailableDateBonusUse - DateTime.Now;
+            TimeSpan remaining = this.nowAvailableDateBonusUse - DateTime.Now;
 
-            bool hasMinutes = (elapsed.Minutes > 0);
-            bool hasSeconds = (elapsed.Seconds > 0);
+            bool hasMinutes = (remaining.Minutes > 0);
+            bool hasSeconds = (remaining.Seconds > 0);
 
             if (hasMinutes)
-                return string.Format("{0:00}:{1:00}", elapsed.Minutes, elapsed.Seconds);
+                return string.Format("{0:00}:{1:00}", remaining.Minutes, remaining.Seconds);
             else if(hasSeconds)
-                return string.Format("00:{0:00}", elapsed.Seconds); 
+                return string.Format("00:{0:00}", remaining.Seconds); 
             else
                 return string.Empty;
         }
@@ -568,7 +568,7 @@ public class TradingScreen : MyBehaviour
             this.DrawPlayerItems();
 
             this.GotMoneysForAdsMessage(countMoney);
-            this.dateAvailableBonusUse = DateTime.Now.AddMinutes((double)minutesBetweenUsingBonus);
+            this.dateAvailableBonusUse = DateTime.Now.AddMinutes(minutesBetweenUsingBonus);
             this.nowAvailableDateBonusUse = this.dateAvailableBonusUse;
         }
     }
