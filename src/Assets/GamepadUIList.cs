@@ -240,12 +240,12 @@ public class GamepadUIList : MyBehaviour
 
             List<Button> list = new List<Button>();
 
-            foreach (string button in words)
+            foreach (string buttonName in words)
             {
-                Transform f = parrent.Find(button);
-                if (f != null)
+                Transform buttonTransform = parrent.Find(buttonName);
+                if (buttonTransform != null)
                 {
-                    list.Add(f.GetComponent<Button>());
+                    list.Add(buttonTransform.GetComponent<Button>());
                 }
             }
             targetButtonsGrid.Add(list);
