@@ -568,7 +568,7 @@ public class TradingScreen : MyBehaviour
             this.DrawPlayerItems();
 
             this.GotMoneysForAdsMessage(countMoney);
-            this.dateAvailableBonusUse = DateTime.Now.AddMinutes(minutesBetweenUsingBonus);
+            this.dateAvailableBonusUse = DateTime.Now.AddMinutes((double)minutesBetweenUsingBonus);
             this.nowAvailableDateBonusUse = this.dateAvailableBonusUse;
         }
     }
