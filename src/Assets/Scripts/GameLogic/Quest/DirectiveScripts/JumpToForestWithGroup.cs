@@ -15,11 +15,11 @@ public class JumpToForestWithGroup: MyBehaviour, ILaunchFromDialog {
 		SaveGameManager.Instance.SaveGame("l2_forest", 0);
 		//Сохраняем полное состояние в начале уровня
 		string path = Application.persistentDataPath + "/saves/autosave.xml";
-		string llPath = Application.persistentDataPath + "/saves/killForestMonsters.xml";
-		if (File.Exists(llPath)) {
-			File.Delete(llPath);
+		string killForestMonstersPath = Application.persistentDataPath + "/saves/killForestMonsters.xml";
+		if (File.Exists(killForestMonstersPath)) {
+			File.Delete(killForestMonstersPath);
 		}
-		File.Copy(path, llPath);
+		File.Copy(path, killForestMonstersPath);
 
 		LoadGameManager.Instance.LoadGame(Application.persistentDataPath + "/saves/autosave.xml");
 	}
