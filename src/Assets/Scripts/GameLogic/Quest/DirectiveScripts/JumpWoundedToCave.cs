@@ -23,9 +23,9 @@ public class JumpWoundedToCave: MyBehaviour, ILaunchFromDialog {
 	//Удаляем старых лишних, оставленных в персистенте npc
 	private void RemoveOldNpc() {
 		foreach (string name in SpawnGroupInForestAfterCave.NpcFriendsNames) {
-			GameObject obj = GameObject.Find(name);
-			if (obj != null) {
-				DestroyImmediate(obj);
+			GameObject npc = GameObject.Find(name);
+			if (npc != null) {
+				DestroyImmediate(npc);
 			}
 		}
 
